@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.Audio;
+
+public class AudioManaqer : BaseLibrary.AudioManaqerBase<AudioManaqer>
+{
+    protected override void Start()
+    {
+        base.Start();
+    }
+}

@@ -1,0 +1,6 @@
+public enum InputState
+{
+    Start, Down, Escape,
+    Move,
+    Z,X,C,B,U,J,K,L,
+}
