@@ -134,6 +134,7 @@ public class AfforestManager : Singleton<AfforestManager>, Archives
 
     private void Start()
     {
+        Archives.list.Add(this);
         afforestSprite = new Sprite[]
         {
             ResManager.LoadSprite("Afforest/wreckage") ,
@@ -441,7 +442,7 @@ public class AfforestManager : Singleton<AfforestManager>, Archives
     }
 
     Sprite GetSpirte(AfforestType type) => afforestSprite[(int)type];
-    public void Set(bool isImprove, float posX, Color value, AfforestType targetType, bool isSource) => Set(isImprove, WS2AFS(posX), value, targetType, isSource);
+    public void Set(bool isImprove, float posX, Color value, AfforestType targetType, bool isSource = true) => Set(isImprove, WS2AFS(posX), value, targetType, isSource);
     public void Set(bool isImprove, int index, Color value, AfforestType maxType, bool isSource)
     {
         if ((int)afforestList[index].Type >= (int)afforestList[index].TargetType == isImprove)
@@ -588,7 +589,7 @@ public class AfforestManager : Singleton<AfforestManager>, Archives
         {
             if (item is NestBuild)
             {
-                if(item.belong == PlayerType.Enemy)
+                if(item.belong == (int)PlayerType.Enemy)
                 {
                     Gizmos.color = Color.red;
                     Gizmos.DrawWireSphere(item.Pos, 2.0f);

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 public interface Archives
 {
     /// <summary>
-    /// One static list shared by every implementer; nothing here adds or removes entries.
+    /// One static list shared by every implementer; each saver adds itself when it starts.
     /// </summary>
     public static List<Archives> list= new List<Archives>();
 

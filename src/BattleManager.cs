@@ -190,7 +190,7 @@ public class BattleManager : Singleton<BattleManager>, Archives
         PayScale = 1;
         DayWnd.Refresh(day);
         CameraManager.UpdateSun();
-        AudioManaqer.PlayRes("Effect/6AMChime", loop: true, priority: -1, volume: 1, pitch: 0, pos: default);
+        AudioManaqer.PlayRes("Effect/6AMChime", true, -1, 1, 0, default);
         // 重建建筑
         for (int i = 0; i < data_SO.buildsID.Length; i++)
         {
@@ -270,7 +270,9 @@ public class BattleManager : Singleton<BattleManager>, Archives
 
     void Start()
     {
+        Archives.list.Add(this);
         day = 1;
+        DayWnd.Refresh(day);
         CameraManager.UpdateSun();
 
         groundRoot = GameObject.Find("MapRoot/Ground").transform;
@@ -432,7 +434,7 @@ public class BattleManager : Singleton<BattleManager>, Archives
         {
             case NightType.Red:
                 AudioManaqer.PlayBGM("Oxygen Destroyer", true, 1f);
-                AudioManaqer.PlayRes("Effect/Night_WolfHowl_0" + UnityEngine.Random.Range(1, 5).ToString(), loop: true, priority: -1, volume: 0.25f, pitch: 0, pos: default);
+                AudioManaqer.PlayRes("Effect/Night_WolfHowl_0" + UnityEngine.Random.Range(1, 5).ToString(), true, -1, 0.25f, 0, default);
                 foreach (var item in Students)
                 {
                     item.State = UnitState.Move;
@@ -441,7 +443,7 @@ public class BattleManager : Singleton<BattleManager>, Archives
             case NightType.Blue:
                 break;
             default:
-                AudioManaqer.PlayRes("Effect/Night_WolfHowl_0" + UnityEngine.Random.Range(1, 5).ToString(), loop: true, priority: -1, volume: 0.25f, pitch: 0, pos: default);
+                AudioManaqer.PlayRes("Effect/Night_WolfHowl_0" + UnityEngine.Random.Range(1, 5).ToString(), true, -1, 0.25f, 0, default);
                 AudioManaqer.PlayBGM("theme_" + Tool.RandomTake(new List<string>() { "69", "92" }), true, 1f);
                 foreach (var item in Students)
                 {
@@ -465,7 +467,7 @@ public class BattleManager : Singleton<BattleManager>, Archives
         PayScale = 1;
         DayWnd.Refresh(day);
         CameraManager.UpdateSun();
-        AudioManaqer.PlayRes("Effect/6AMChime", loop: true, priority: -1, volume: 1, pitch: 0, pos: default);
+        AudioManaqer.PlayRes("Effect/6AMChime", true, -1, 1, 0, default);
         switch (NightType)
         {
             case NightType.Red:

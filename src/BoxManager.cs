@@ -77,6 +77,7 @@ public partial class BoxManager : Singleton<BoxManager>,Archives
     }
     private void Start()
     {
+        Archives.list.Add(this);
         for (int i = 0; i < 20; i++)
             Instantiate(Instance.prefab2, Instance.meetFrameRoot.position + new Vector3(0, 2, 0), Quaternion.Euler(-90, 0, 0), Instance.meetFrameRoot);
         WndRootTool.SetActive(meetFrameRoot, false);

@@ -3,21 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Serialization;
-/// <summary>
-/// 建筑操作标识
-/// </summary>
-public enum BuildFlag
-{
-    UnableOperate, //无法操作
-    Direction, //镜像
-    HideOperate, //操作后隐藏
-    HaveIdle, //拥有一个idle动画，初始化不会关闭animator
-    CloseClear, //关闭清除功能
-    ClearFoundation, //初始化时将会清除地基（建造层）
-    CreatLamp, //创建路灯
-}
-
-
 public class BuildBase : BaseMono
 {
     #region 字段
@@ -174,7 +159,7 @@ public class BuildBase : BaseMono
                     pos.y = 1.5f - height - 1;
                     this.Pos = pos;
                     pos.y = 1.5f;
-                    GameRoot.CreateMover(transform, step: 2, pos: pos, onEnd: trans =>
+                    GameRoot.CreateMover(transform, pos, 2, callback: trans =>
                     {
                         AudioManaqer.Play("Upgradate");
 
@@ -244,7 +229,7 @@ public class BuildBase : BaseMono
                 ClearComplete();
                 break;
             case BuildChangeMode.Lift:
-                GameRoot.CreateMover(transform, step: 2, pos: transform.position + (height + 1) * Vector3.down, onEnd: (trans) =>
+                GameRoot.CreateMover(transform, transform.position + (height + 1) * Vector3.down, 2, callback: (trans) =>
                 {
                     ClearComplete();
                 });
@@ -419,7 +404,7 @@ public class BuildBase : BaseMono
                     OnDead();
                     break;
                 case BuildChangeMode.Lift:
-                    GameRoot.CreateMover(transform, step: 2, pos: transform.position + (height + 1) * Vector3.down, onEnd: (trans) =>
+                    GameRoot.CreateMover(transform, transform.position + (height + 1) * Vector3.down, 2, callback: (trans) =>
                     {
                         OnDead();
                     });
@@ -455,6 +440,50 @@ public class BuildBase : BaseMono
     public static List<BuildBase> FindAll(System.Predicate<BuildBase> match)
     {
         return BattleManager.Builds.FindAll(match);
+    }
+    #endregion
+}
+
+public class BuildCfg : LoadScriptableObject
+{
+    [SerializeField]
+    List<BuildFlag> flags;
+    public int level;
+    public int HPmax;
+    public int resMeet;
+    public float shiftZ;
+    public BuildChangeMode creatMode;
+    public BuildChangeMode clearMode;
+    public float demolitionTime;
+    public GameObject marker;
+    public bool markerInMiddle;
+    public int workerAllowed;
+    public GameObject upgrade;
+    public int upgradeMeetLevel;
+    /// <summary>
+    /// 允许的树木数量,-1不限
+    /// </summary>
+    public int treesAllowed = -1;
+    public BuildBase ruins;
+
+    public bool HasFlag(BuildFlag flag)
+    {
+        return flags.Contains(flag);
+    }
+    #region 静态方法
+    static Dictionary<int, BuildCfg> data;
+    [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.BeforeSceneLoad)]
+    public static void Init()
+    {
+        data = new Dictionary<int, BuildCfg>();
+        foreach (BuildCfg item in ResManager.LoadObjects<BuildCfg>("GameData/Build"))
+        {
+            data.Add(item.ID, item);
+        }
+    }
+    public static BuildBase Get(int id)
+    {
+        return ResManager.LoadRes<BuildBase>("Prefab/" + data[id].resPath);
     }
     #endregion
 }

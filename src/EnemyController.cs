@@ -68,7 +68,7 @@ public class EnemyController : UnitController
     {
         if (!weapon)
             return;
-        if (weapon.type != WeaponCfg.AttackType.Cloing)
+        if (weapon.type != BulletState.COMBAT)
             BulletView.CreateBullet(this, weapon, firePoint);
         else
         {

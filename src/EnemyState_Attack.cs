@@ -67,14 +67,14 @@ public class EnemyState_Attack : EnemyStateBase
             if (targetBuild && Tool.CollisionDis(targetBuild, unit) < attribute.weapon.lockRange)
             {
                 // Only melee units step toward the target, while ranged units hold position.
-                if (attribute.weapon.type == WeaponType.Melee)
+                if (attribute.weapon.type == BulletState.COMBAT)
                 {
                     unit.Move(targetBuild.Pos.x, 1.5f);
                 }
             }
             else if (targetUnit && Tool.CollisionDis(targetUnit, unit) < attribute.weapon.lockRange)
             {
-                if (attribute.weapon.type == WeaponType.Melee)
+                if (attribute.weapon.type == BulletState.COMBAT)
                 {
                     unit.Move(targetUnit.Pos.x, 1.5f);
                 }

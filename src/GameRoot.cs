@@ -14,7 +14,3 @@ public class GameRoot : GameRootBase<GameRoot>
     public static WindowState GameState { get => !Instance ? WindowState.Game : Instance.gameState; set => Instance.gameState = value; }
     public MapCfg mapCfg;
 }
-public enum GameType
-{
-    Offline
-}

@@ -11,4 +11,11 @@ public class InputManager : InputManagerBase<InputState, WindowState>
     {
         return GameRoot.GameState;
     }
+    /// <summary>
+    /// 屏幕按钮
+    /// </summary>
+    protected override bool OtherInput(InputState input, int mode)
+    {
+        return mode == 0 ? PEInputWnd.Get(input) : mode == 1 ? PEInputWnd.GetDown(input) : PEInputWnd.GetUp(input);
+    }
 }

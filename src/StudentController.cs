@@ -188,7 +188,7 @@ public class StudentController : UnitController
             default:
                 if (!ArchivesData_SO.isLoad)
                     AudioManaqer.PlayRes("Effect/UI_Timeline_ExsCutin", aud, true, 1f, false, 1f);
-                State = BattleManager.IsSafetyTime ? UnitState.Safety : UnitState.Rest;
+                State = BattleManager.IsSafetyTime ? UnitState.Work : UnitState.Rest;
                 break;
         }
         if (Worker != WorkType.Wander)

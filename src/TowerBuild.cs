@@ -8,6 +8,30 @@ public class TowerBuild : BuildBase
     [SerializeField] protected Transform focuRoot;//看向点
     public WeaponCfg weaponCfg;
     private float cool = 2;
+    /// <summary>
+    /// 开启驾驭的炮塔由玩家操作(再次操作离开)
+    /// </summary>
+    protected override void Operate()
+    {
+        if (!Cfg.HasFlag(BuildFlag.Drive))
+        {
+            base.Operate();
+            return;
+        }
+        if (BattleManager.Player.State == UnitState.Work)
+        {
+            BattleManager.Player.State = UnitState.Rest;
+            BattleManager.Player.Pos = new Vector3(Pos.x, Pos.y, 2);
+            CameraManager.EndShoot();
+        }
+        else
+        {
+            BattleManager.Player.State = UnitState.Work;
+            BattleManager.Player.Pos = workRoot.position;
+            CameraManager.StartShoot(fireRoot, focuRoot, weaponCfg);
+        }
+        canOperate = true;
+    }
     void Update()
     {
         if (!weaponCfg)

@@ -3,7 +3,10 @@ using UnityEngine;
 
 public interface Wnd
 {
-    public void SetWndState(bool isActive = true);
+    /// <summary>
+    /// With no argument, the call activates the window.
+    /// </summary>
+    void SetWndState(bool isActive=true);
 }
 public class WindowRoot<T> : Singleton<T>, Wnd where T : WindowRoot<T>
 {

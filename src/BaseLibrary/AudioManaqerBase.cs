@@ -202,7 +202,7 @@ namespace BaseLibrary
                         }, 0.25f, 20);
                         st = true;
                     }
-                    else
+                    else if (Instance.auds[i].isPlaying)
                     {
                         AudioSource audio = Instance.auds[i];
                         GameRootBase<GameRoot>.CreateTimer(delegate ()

@@ -1,0 +1,9 @@
+/// <summary>
+/// 阵营(belong)
+/// </summary>
+public enum PlayerType
+{
+    Nobody,
+    Town,
+    Enemy,
+}

@@ -1,0 +1,4 @@
+public class StudentCfg : UnitCfg
+{
+    public float buildSpeed;
+}

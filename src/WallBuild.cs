@@ -1,0 +1,6 @@
+/// <summary>
+/// 城墙
+/// </summary>
+public class WallBuild : BuildBase
+{
+}

@@ -1,0 +1,113 @@
+// Stand-in for the Unity engine: data-only cameras, lights, materials, textures, sprites,
+// meshes, renderers, particles, rigidbodies and canvases. Nothing is drawn.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class Camera : Behaviour
+    {
+        public float orthographicSize = 5;
+        public static Camera main => Engine.behaviours.OfType<Camera>().FirstOrDefault(c => c.live);
+
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Vector3 d = position - transform.position;
+            return new Vector3((d.x / (orthographicSize * Screen.width / Screen.height) + 1) * Screen.width / 2, (d.y / orthographicSize + 1) * Screen.height / 2, d.z);
+        }
+    }
+
+    public class Light : Behaviour
+    {
+        public Color color = Color.white;
+    }
+
+    public class Material : Object
+    {
+        internal Dictionary<string, object> properties = new Dictionary<string, object>();
+        public void SetColor(string name, Color value) => properties[name] = value;
+        public void SetTexture(string name, Texture value) => properties[name] = value;
+    }
+
+    public class MaterialPropertyBlock
+    {
+        internal Dictionary<string, object> properties = new Dictionary<string, object>();
+        public void SetFloat(string name, float value) => properties[name] = value;
+        public void SetTexture(string name, Texture value) => properties[name] = value;
+    }
+
+    public class Texture : Object
+    {
+    }
+
+    public enum TextureFormat { RGBA32 }
+
+    public class Texture2D : Texture
+    {
+        public TextureFormat format;
+        public int width, height;
+        Color[] pixels = new Color[0];
+
+        Texture2D() { }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
+        {
+            this.width = width;
+            this.height = height;
+            format = textureFormat;
+            pixels = new Color[width * height];
+        }
+
+        public void SetPixels(Color[] colors) => pixels = (Color[])colors.Clone();
+        public Color GetPixel(int x, int y) => pixels[y * width + x];
+        public void Apply() { }
+    }
+
+    public class Sprite : Object
+    {
+        public Texture2D texture;
+    }
+
+    public class Mesh : Object
+    {
+    }
+
+    public class Renderer : Component
+    {
+        public Material[] sharedMaterials = new Material[0];
+        MaterialPropertyBlock block = new MaterialPropertyBlock();
+
+        public Material[] materials => (Material[])sharedMaterials.Clone();
+        public void GetPropertyBlock(MaterialPropertyBlock properties) => properties.properties = new Dictionary<string, object>(block.properties);
+        public void SetPropertyBlock(MaterialPropertyBlock properties) => block.properties = new Dictionary<string, object>(properties.properties);
+    }
+
+    public class MeshRenderer : Renderer
+    {
+    }
+
+    public class SkinnedMeshRenderer : Renderer
+    {
+        public Mesh sharedMesh;
+    }
+
+    public class ParticleSystem : Component
+    {
+        internal bool emitting;
+        public EmissionModule emission => new EmissionModule { system = this };
+
+        public struct EmissionModule
+        {
+            internal ParticleSystem system;
+            public bool enabled { get => system.emitting; set => system.emitting = value; }
+        }
+    }
+
+    public class Rigidbody : Component
+    {
+        public bool useGravity = true;
+    }
+
+    public class Canvas : Behaviour
+    {
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Runs the start (Player/) as the user does: a command script on standard input, the log and dumps on standard output.</summary>
+public static class Run
+{
+    public static string NewSaveDir() => Directory.CreateTempSubdirectory("save").FullName;
+
+    public static string Game(string script, int seed = 1, string saveDir = null)
+    {
+        var psi = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "Player.dll")}\" --seed {seed}")
+        {
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+            UseShellExecute = false,
+        };
+        psi.Environment["GAME_SAVE_DIR"] = saveDir ?? NewSaveDir();
+        using var p = Process.Start(psi);
+        p.StandardInput.Write(script.Replace("; ", "\n") + "\nquit\n");
+        p.StandardInput.Close();
+        string output = p.StandardOutput.ReadToEnd();
+        p.WaitForExit();
+        return output;
+    }
+
+    /// <summary>A new game on a seed: the front menu's Play, then the battle map after 5 s.</summary>
+    public const string Play = "wait 1; click GameRoot/Canvas/FrontWnd/Play; wait 5";
+}
