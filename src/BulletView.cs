@@ -89,7 +89,8 @@ public class BulletView : MonoBehaviour
     private List<BaseMono> Find(float shift, float range)
     {
         Vector3 center = transform.position + shift * dir * Vector3.right;
-        return BattleManager.Units.Where(item => item.belong != 0 && item.belong != origin.belong && item.State != UnitState.Dead)
+        //敌人打校区一方(流浪者除外),校区一方打全部敌方单位(含猎物)
+        return BattleManager.Units.Where(item => item.State != UnitState.Dead && (origin is EnemyController ? !(item is EnemyController) && item.belong != 0 : item is EnemyController))
             .Concat<BaseMono>(BattleManager.Builds.Where(item => item.belong != 0 && item.belong != origin.belong && item.Hp > 0
                 && (item == origin.targetBuild || weapon.canBlock && item.Cfg.HasFlag(BuildFlag.Obstacle))))
             .Where(item => Tool.CollisionDis(center, item) < range)
