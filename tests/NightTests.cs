@@ -1,0 +1,45 @@
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+public class NightTests
+{
+    static string After(string output, string command) => output.Substring(output.LastIndexOf("> " + command));
+
+    [Fact]
+    public void DawnCountsTheDayAndSavesAndTheNextNightSendsAWaveToTheTown()
+    {
+        string save = Run.NewSaveDir();
+        string output = Run.Game(Run.Play + "; wait 250; dump GameRoot/Canvas/DayWnd; wait 200; dump MapRoot/Enemy", 1, save);
+        Assert.Contains("Text x=0 \"2\"", After(output, "dump GameRoot/Canvas/DayWnd"));
+        Assert.Contains("\"day\": 2", File.ReadAllText(Path.Combine(save, "ArchivesData_SO.json")));
+        Assert.Matches(@"敌人数量[1-9]", output);
+        var xs = Regex.Matches(After(output, "dump MapRoot/Enemy"), @"(FlagMan|Enemy_\w+)\(Clone\)\d+ x=([\d.]+)").Select(m => float.Parse(m.Groups[2].Value));
+        Assert.Contains(xs, x => x > 120 && x < 180);
+    }
+
+    [Fact]
+    public void ThePlayerCaughtWithAnEmptyPurseReachesTheLoserEnding()
+    {
+        string save = Run.NewSaveDir();
+        string output = Run.Game(Run.Play + "; down A; wait 2; up A; wait 480; dump GameRoot/Canvas/EndWnd", 1, save);
+        Assert.Contains("Label x=0 \"DE - 灯火将熄\"", After(output, "dump GameRoot/Canvas/EndWnd"));
+        Assert.Matches(@"""end"": \[\s*false,\s*false,\s*false,\s*false,\s*false,\s*true", File.ReadAllText(Path.Combine(save, "ArchivesData_SO.json")));
+    }
+
+    [Fact]
+    public void AMannedTowerShootsWithThePowerSetByLeftRightAndIsLeftByPayingAgain()
+    {
+        string output = Run.Game(Run.Play + "; down A; wait 6.9; up A; wait 0.5; down S; wait 2; up S; wait 3; down S; wait 1; up S; wait 2"
+            + "; dump GameRoot/Canvas/ShootWnd; down Space; wait 0.3; dump Bullet; up Space; down D; wait 1; up D; dump GameRoot/Canvas/ShootWnd"
+            + "; down S; wait 1; up S; wait 1; dump GameRoot/Canvas; down A; wait 1; up A; wait 1; dump MapRoot/Student/Player(Clone)0; dump Main Camera", 2);
+        Assert.Contains("Fill x=960 fill=0.34", output.Substring(output.IndexOf("> dump GameRoot/Canvas/ShootWnd")));
+        Assert.Contains("Bullet x=", output);
+        Assert.Contains("Fill x=960 fill=0.59", After(output, "dump GameRoot/Canvas/ShootWnd"));
+        Assert.DoesNotContain("ShootWnd", After(output, "dump GameRoot/Canvas"));
+        string player = Regex.Match(After(output, "dump MapRoot/Student"), @"x=([\d.]+)").Groups[1].Value;
+        Assert.Contains("Main Camera x=" + player, output);
+        Assert.NotEqual("160", player);
+    }
+}
