@@ -5,7 +5,7 @@ using Xunit;
 public class WorkTests
 {
     /// <summary>Seed 1: walk the coin trail, hire two wanderers, pay the main school, the hunter shop (x 157) and the engineer shop (x 143).</summary>
-    const string Shops = Run.Play + "; down D; wait 11.2; up D; wait 1; tap S; wait 1; tap S; wait 3; down D; wait 0.5; up D; wait 0.5"
+    public const string Shops = Run.Play + "; down D; wait 11.2; up D; wait 1; tap S; wait 1; tap S; wait 3; down D; wait 0.5; up D; wait 0.5"
         + "; down S; wait 3; up S; wait 2; down D; wait 2; up D; wait 0.5; down S; wait 2; up S; wait 1"
         + "; down A; wait 3.5; up A; wait 0.5; down S; wait 2; up S; wait 10";
 
