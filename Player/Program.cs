@@ -128,6 +128,13 @@ public static class Program
                     }
                 else Console.WriteLine("Cannot " + parts[0] + " " + arg);
                 break;
+            case "set":
+                var item = Find(arg.Substring(0, arg.LastIndexOf(' ')));
+                float value = float.Parse(arg.Substring(arg.LastIndexOf(' ') + 1), CultureInfo.InvariantCulture);
+                if (item && item.GetComponent<Slider>()) item.GetComponent<Slider>().value = value;
+                else if (item && item.GetComponent<Dropdown>()) item.GetComponent<Dropdown>().value = (int)value;
+                else Console.WriteLine("Cannot set " + arg);
+                break;
             case "dump":
                 foreach (var root in arg.Length == 0 ? Engine.Roots.Where(r => r.activeInHierarchy) : new[] { Find(arg) }.Where(g => g && g.activeInHierarchy))
                     Dump(root.transform, 0);
@@ -159,6 +166,8 @@ public static class Program
             if (c is Image image && image.fillAmount != 1) line.Add("fill=" + image.fillAmount.ToString("0.##", CultureInfo.InvariantCulture));
             if (c is AudioSource a && a.isPlaying) line.Add($"playing={a.clip.name}@{a.outputAudioMixerGroup?.name}:{a.volume.ToString("0.##", CultureInfo.InvariantCulture)}");
             if (c is SkinnedMeshRenderer s && s.sharedMesh) line.Add("mesh=" + s.sharedMesh.name);
+            if (c is Slider slider) line.Add("value=" + slider.value.ToString("0.##", CultureInfo.InvariantCulture));
+            if (c is Dropdown dropdown) line.Add("value=" + dropdown.value);
             if (c is Behaviour b && !b.enabled) line.Add("disabled:" + c.GetType().Name);
         }
         Console.WriteLine(string.Join(" ", line));

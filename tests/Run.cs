@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Diagnostics;
 using System.IO;
 using Xunit;
@@ -26,6 +28,10 @@ public static class Run
         p.WaitForExit();
         return output;
     }
+
+    /// <summary>What each run of a command printed, in order.</summary>
+    public static List<string> Outputs(string output, string command) =>
+        output.Split("\n> ").Skip(1).Where(s => s == command || s.StartsWith(command + "\n")).Select(s => s.Substring(command.Length)).ToList();
 
     /// <summary>A new game on a seed: the front menu's Play, then the battle map after 5 s.</summary>
     public const string Play = "wait 1; click GameRoot/Canvas/FrontWnd/Play; wait 5";
