@@ -30,6 +30,15 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) => parameters[name] = value;
 
+        /// <summary>As Unity's: turned off, the animator forgets its state.</summary>
+        internal override void OnLive(bool on)
+        {
+            if (on) return;
+            current = null;
+            state = null;
+            normalized = 0;
+        }
+
         internal override void Tick(float deltaTime)
         {
             if (current == null || current.length <= 0) return;
