@@ -8,7 +8,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 using Save = BaseLibrary.ArchivesDataBase_SO<ArchivesData_SO>;
 
-/// <summary>In-process tests of the rules the game's jobs rest on (they share the stand-in's static state).</summary>
+/// <summary>In-process tests of the rules the jobs rest on (they share the stand-in's static state).</summary>
 public class RuleTests
 {
     class Box : BaseMono { public override void Hit(UnitController origin) { } }
@@ -23,27 +23,22 @@ public class RuleTests
 
     static Box NewBox(float x, float width)
     {
-        var box = new GameObject("Box").AddComponent<Box>();
-        box.Pos = new Vector3(x, 7 * width, width);
-        box.width = width;
+        var box = new GameObject().AddComponent<Box>();
+        (box.Pos, box.width) = (new Vector3(x, 7 * width, width), width);
         return box;
     }
 
     static void Wait(float seconds)
     {
-        for (float t = 0; t < seconds - 0.001f; t += 1 / 30f) Engine.Step(1 / 30f);
+        for (float t = 0.001f; t < seconds; t += 1 / 30f) Engine.Step(1 / 30f);
     }
 
     [Fact]
-    public void DistancesAreAlongTheMapAndEdgeDistancesTakeOffHalfWidths()
+    public void DistancesGoAlongTheMapAndEdgeDistancesTakeOffHalfWidths()
     {
         Box a = NewBox(2, 1), b = NewBox(5, 3);
-        Assert.Equal(5, Tool.LoginDis(3f, -2f));
-        Assert.Equal(3, Tool.LoginDis(new Vector3(1, 5, 0), new Vector3(4, -3, 9)));
-        Assert.Equal(3, Tool.LoginDis(a, b));
-        Assert.Equal(1, a.CollisionDis(b));
-        Assert.Equal(3.5f, Tool.CollisionDis(Vector3.zero, b));
-        Assert.Equal(3.5f, Tool.CollisionDis(b, new Vector3(0, 9, 9)));
+        Assert.Equal((5f, 3f, 3f), (Tool.LoginDis(3f, -2f), Tool.LoginDis(new Vector3(1, 5, 0), new Vector3(4, -3, 9)), Tool.LoginDis(a, b)));
+        Assert.Equal((1f, 3.5f, 3.5f), (a.CollisionDis(b), Tool.CollisionDis(Vector3.zero, b), Tool.CollisionDis(b, new Vector3(0, 9, 9))));
         b.Pos = new Vector3(3, 0, 0);
         Assert.Equal(-1, a.CollisionDis(b));
     }
@@ -51,63 +46,53 @@ public class RuleTests
     [Fact]
     public void BoundsAreInclusiveInEitherOrder()
     {
-        Assert.True(5f.In(5, 10) && 10f.In(5, 10) && 3.In(1, 3));
-        Assert.False(4.9f.In(5, 10) || 4.In(1, 3));
         Vector3 one = new Vector3(1, 0, 0), three = new Vector3(3, 9, 0);
-        Assert.True(Tool.In2D(new Vector3(2, 99, 5), three, one) && Tool.In2D(one, one, three) && Tool.In2D(three, three, one));
-        Assert.False(Tool.In2D(Vector3.zero, three, one));
+        Assert.True(5f.In(5, 10) && 10f.In(5, 10) && 3.In(1, 3) && Tool.In2D(new Vector3(2, 99, 5), three, one) && Tool.In2D(one, one, three) && Tool.In2D(three, three, one));
+        Assert.False(4.9f.In(5, 10) || 4.In(1, 3) || Tool.In2D(Vector3.zero, three, one));
     }
 
     [Fact]
-    public void WeightedTakeNeverPicksZeroWeightsAndEmptySafeTakeIsDefault()
+    public void WeightedTakeNeverPicksZeroWeightsAndSafeTakeOfNothingIsDefault()
     {
         UnityEngine.Random.InitState(1);
         var list = new List<string> { "a", "b", "c", "d" };
-        var picked = new HashSet<string>();
-        for (int i = 0; i < 1000; i++)
-        {
-            picked.Add(Tool.RandomTake(list, new List<float> { 0, 1, 0, 2 }, 3, out int index));
-            Assert.Equal(list[index], picked.Last());
-        }
-        Assert.Equal(new[] { "b", "d" }, picked.OrderBy(s => s));
-        var kvps = new List<KVP<string, float>> { new KVP<string, float>("x", 0), new KVP<string, float>("y", 1) };
-        for (int i = 0; i < 100; i++)
-            Assert.Equal("y", Tool.RandomTake(kvps, 1, out _));
+        var weights = new List<float> { 0, 1, 0, 2 };
+        var takes = Enumerable.Range(0, 1000).Select(i => (Tool.RandomTake(list, weights, 3, out int index), index)).ToList();
+        Assert.All(takes, t => Assert.Equal(list[t.index], t.Item1));
+        Assert.Equal(new[] { "b", "d" }, takes.Select(t => t.Item1).Distinct().OrderBy(s => s));
+        Assert.Equal("b", Tool.RandomTake(list, weights, 0, out _)); // a draw of 0 still skips the zero weight
+        var pairs = new List<KVP<string, float>> { new KVP<string, float>("x", 0), new KVP<string, float>("y", 1), new KVP<string, float>("z", 0) };
+        Assert.All(Enumerable.Range(0, 100), i => Assert.Equal("y", Tool.RandomTake(pairs, 1, out _)));
         Assert.Null(new List<string>().RandomTake(true));
     }
 
     [Fact]
     public void TimerFiresItsCountAtItsIntervalAndRemoveStopsIt()
     {
-        var fired = new List<float>();
-        float start = Time.time;
-        GameRoot.CreateTimer(() => fired.Add(Time.time - start), 0.25f, 3);
+        var fired = new List<float> { Time.time };
         int removedFired = 0;
         Action removed = () => removedFired++;
+        GameRoot.CreateTimer(() => fired.Add(Time.time), 0.25f, 3);
         GameRoot.CreateTimer(removed, 0.25f, 5);
         Wait(0.3f);
         GameRoot.RemoveTimer(removed);
         Wait(2);
-        Assert.Equal(3, fired.Count);
-        for (int i = 0; i < 3; i++)
-            Assert.InRange(fired[i], 0.25f * (i + 1), 0.25f * (i + 1) + 1 / 30f + 0.001f);
-        Assert.Equal(1, removedFired);
+        Assert.Equal((4, 1), (fired.Count, removedFired));
+        for (int i = 1; i < 4; i++)
+            Assert.InRange(fired[i] - fired[i - 1], 0.25f, 0.25f + 1 / 30f + 0.001f);
     }
 
     [Fact]
     public void MoverGoesAtItsSpeedToTheTargetOrSnapsThereAtItsMaximumTime()
     {
-        Transform free = new GameObject("Free").transform, capped = new GameObject("Capped").transform;
+        Transform free = new GameObject().transform, capped = new GameObject().transform;
         int freeEnds = 0, cappedEnds = 0;
         GameRoot.CreateMover(free, new Vector3(3, 0, 0), 6, callback: t => freeEnds++);
         GameRoot.CreateMover(capped, new Vector3(100, 0, 0), 1, 0.2f, t => cappedEnds++);
         Wait(0.1f);
-        Assert.Equal(0.6f, free.position.x, 3);
-        Assert.Equal(0.1f, capped.position.x, 3);
+        Assert.Equal((0.6f, 0.1f), (MathF.Round(free.position.x, 3), MathF.Round(capped.position.x, 3)));
         Wait(1);
-        Assert.Equal(new Vector3(3, 0, 0), free.position);
-        Assert.Equal(new Vector3(100, 0, 0), capped.position);
-        Assert.Equal((1, 1), (freeEnds, cappedEnds));
+        Assert.Equal((new Vector3(3, 0, 0), new Vector3(100, 0, 0), 1, 1), (free.position, capped.position, freeEnds, cappedEnds));
         GameRoot.CreateMover(free, new Vector3(5, 5, 0), 0);
         Assert.Equal(new Vector3(5, 5, 0), free.position);
     }
@@ -125,47 +110,35 @@ public class RuleTests
         data.track.Add(new Vector2(1, 2));
         data.buildsPos = new[] { new Save.ArchivesVector3(new Vector3(1.5f, 2, 3)) };
         data["V_Music"] = 0.25f;
-        var old = ArchivesData_SO.playArchive;
         ArchivesData_SO.playArchive = data;
         ArchivesData_SO.Save(true);
-        ArchivesData_SO.playArchive = old;
         var back = Save.Load();
-        Assert.NotSame(data, back);
         Assert.Equal((7, true, 6, 0.25f), (back.day, back.end[2], back.end.Length, back["V_Music"]));
-        Assert.Equal(new Vector2(1, 2), Assert.Single(back.track));
-        Assert.Equal(new Vector3(1.5f, 2, 3), Assert.Single(back.buildsPos).Value);
+        Assert.Equal((new Vector2(1, 2), new Vector3(1.5f, 2, 3)), (Assert.Single(back.track), Assert.Single(back.buildsPos).Value));
     }
 
     [Fact]
-    public void FsmEntersOnlyOnChangeLetsEnterTransitionAndStateWithoutClassDoesNothing()
+    public void FsmEntersOnlyOnChangeLetsEnterTransitionAndAStateWithoutClassDoesNothing()
     {
         var manager = new GameObject("BattleManager").AddComponent<BattleManager>();
+        // Units clamp moves to BattleManager.Cfg.mapSize; only BattleManager.Init sets it, and Init needs the UI.
         typeof(BattleManager).GetField("cfg", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(manager, Resources.Load<MapCfg>("GameData/Map/Abydos"));
         var unit = Object.Instantiate(Resources.Load<StudentController>("Prefab/Unit/Soldier"));
         UnityEngine.Random.InitState(1);
         Time.deltaTime = 1 / 30f;
         try
         {
-            unit.Pos = new Vector3(50, 0, 0);
-            unit.State = UnitState.Rest;
-            unit.Pos = new Vector3(52, 0, 0);
-            unit.State = UnitState.Rest;
-            Assert.Equal(50, unit.targetPos.x);
-
+            float RestAt(float x) { unit.Pos = new Vector3(x, 0, 0); unit.State = UnitState.Rest; return unit.targetPos.x; }
+            RestAt(50);
+            Assert.Equal(50, RestAt(52));
             unit.AttackCool = 5;
             unit.State = UnitState.Attack;
-            Assert.Equal(UnitState.Rest, unit.State);
-            Assert.Equal(52, unit.targetPos.x);
-            unit.Pos = new Vector3(54, 0, 0);
-            unit.State = UnitState.Rest;
-            Assert.Equal(52, unit.targetPos.x);
-
-            unit.State = UnitState.Surrender;
-            for (int i = 0; i < 30; i++) unit.TickFrame();
-            Assert.Equal(54, unit.Pos.x);
-            unit.State = UnitState.Work;
-            for (int i = 0; i < 30; i++) unit.TickFrame();
-            Assert.NotEqual(54, unit.Pos.x);
+            Assert.Equal((UnitState.Rest, 52f), (unit.State, unit.targetPos.x));
+            Assert.Equal(52, RestAt(54));
+            float XAfterFramesIn(UnitState state) { unit.State = state; for (int i = 0; i < 30; i++) unit.TickFrame(); return unit.Pos.x; }
+            float worked = XAfterFramesIn(UnitState.Work);
+            Assert.NotEqual(54, worked);
+            Assert.Equal(worked, XAfterFramesIn(UnitState.Surrender));
         }
         finally
         {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Diagnostics;
 using System.IO;
 using Xunit;
@@ -32,6 +33,19 @@ public static class Run
     /// <summary>What each run of a command printed, in order.</summary>
     public static List<string> Outputs(string output, string command) =>
         output.Split("\n> ").Skip(1).Where(s => s == command || s.StartsWith(command + "\n")).Select(s => s.Substring(command.Length)).ToList();
+
+    /// <summary>A game on a seed saved at the dawn of day 2 with this many coins in the purse; Continue brings it back.</summary>
+    public static string RichSave(int seed = 1, int coins = 100)
+    {
+        string save = NewSaveDir();
+        Game(Play + "; wait 245", seed, save);
+        string file = Path.Combine(save, "ArchivesData_SO.json");
+        File.WriteAllText(file, Regex.Replace(File.ReadAllText(file), "\"wealth\": \\d+", "\"wealth\": " + coins));
+        return save;
+    }
+
+    /// <summary>Continue a saved game and wait while the purse refills (ten coins a second).</summary>
+    public const string Continue = "wait 1; click GameRoot/Canvas/FrontWnd/Continue; wait 11";
 
     /// <summary>A new game on a seed: the front menu's Play, then the battle map after 5 s.</summary>
     public const string Play = "wait 1; click GameRoot/Canvas/FrontWnd/Play; wait 5";
