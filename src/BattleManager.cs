@@ -692,7 +692,7 @@ public class BattleManager : Singleton<BattleManager>, Archives
         List<BuildBase> list;
         if (ignoreFoundation)
         {
-            list = Builds.FindAll(build => !build.Cfg.HasFlag(BuildFlag.IgnoreFind) && !build.Cfg.HasFlag(BuildFlag.Foundation) && Tool.CollisionDis(pos, build) < range).OrderBy(build => build.Pos.x).ToList();
+            list = Builds.FindAll(build => !build.Cfg.HasFlag(BuildFlag.IgnoreFind) && !build.Cfg.HasFlag(BuildFlag.Foundation) && Tool.CollisionDis(pos, build) < range / 2).OrderBy(build => build.Pos.x).ToList();
         }
         else
         {

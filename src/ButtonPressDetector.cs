@@ -11,4 +11,7 @@ public class ButtonPressDetector : MonoBehaviour, IPointerDownHandler, IPointerU
     public void OnPointerDown(PointerEventData eventData) => isButtonPressed = true;
 
     public void OnPointerUp(PointerEventData eventData) => isButtonPressed = false;
+
+    //关闭后收不到抬起
+    private void OnDisable() => isButtonPressed = false;
 }

@@ -53,7 +53,7 @@ public partial class CameraManager : Singleton<CameraManager>
     }
     private void Update()
     {
-        if (BattleManager.Player && followObject != BattleManager.Player.gameObject)
+        if (BattleManager.Player && !followObject)
         {
             followObject = BattleManager.Player.gameObject;
         }

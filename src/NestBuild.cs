@@ -25,7 +25,7 @@ public class NestBuild : BuildBase
         {
             RetainUnits();
         }
-        else if(produce != null && produce.Count > 0)
+        if(produce != null && produce.Count > 0)
         {
             GameRoot.CreateTimer(Harvest, 10, 1);
         }
