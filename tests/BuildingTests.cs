@@ -77,12 +77,12 @@ public class BuildingTests
         // the outpost it razes set the night red and sent a wave at once; the day then ran fast into that night
         string log = output.Substring(0, output.IndexOf("> dump MapRoot/Build"));
         Assert.Matches(@"变为Red\nWarning: 敌人值[^\n]*\n(.*\n)*Log: Barrack_Sub\(Clone\)\(213\.90[^\n]*因为伤害被摧毁", log);
-        Assert.DoesNotContain("Barrack_Sub(Clone) x=213.9", After(output, "dump MapRoot/Build"));
+        Assert.DoesNotContain("Barrack_Sub(Clone) x=213.9", Run.After(output, "dump MapRoot/Build"));
         Assert.Equal(2, Regex.Matches(output.Substring(0, output.LastIndexOf("> dump")), "敌人值").Count);
         // the outpost at x 70.2 sends no patrol at the player standing by it (x 72.22) until 60 s (dayTime) from its load
         Assert.Equal(0, Near(enemy[2], "Patrol", 70.2f));
         Assert.Equal(1, Near(enemy[3], "Patrol", 70.2f));
-        Assert.Equal(72.22f, X(After(output, "dump MapRoot/Student")), 1);
+        Assert.Equal(72.22f, X(Run.After(output, "dump MapRoot/Student")), 1);
     }
 
     [Fact]
@@ -95,7 +95,7 @@ public class BuildingTests
             + "; down A; wait 9.9; up A; wait 0.5; down S; wait 2; up S; wait 4; down S; wait 3.5; up S; wait 6; down S; wait 4.5; up S; wait 6"
             + "; down S; wait 5; up S; wait 6; down S; wait 6; up S; wait 6; dump MapRoot/Build/Workshop(Clone); dump BoxManager; wait 45; dump BoxManager",
             6, Edit(Run.RichSave(6), d => d["unitsProp"][1] = 3));
-        Assert.Contains("Marker(Clone) x=185.24", After(output, "dump MapRoot/Build/drill_Base"));
+        Assert.Contains("Marker(Clone) x=185.24", Run.After(output, "dump MapRoot/Build/drill_Base"));
         var drill = Run.Outputs(output, "dump MapRoot/Build/Drill(Clone)");
         var prop = Run.Outputs(output, "dump MapRoot/Prop");
         int built = drill.FindIndex(d => d.Contains("Drill(Clone) x=185.24"));
@@ -181,9 +181,8 @@ public class BuildingTests
         // all built: the train stands at the station and takes the player to the far end and back
         Assert.DoesNotContain("Marker", build[2].Substring(build[2].IndexOf("Rail(Clone)")));
         Assert.Contains("Train(Clone) x=133.54", build[2]);
-        Assert.Matches(@"Train\(Clone\) x=1[34]\d\.\d+\n\s+Player\(Clone\)0", After(output, "dump MapRoot/Build/Train(Clone)"));
+        Assert.Matches(@"Train\(Clone\) x=1[34]\d\.\d+\n\s+Player\(Clone\)0", Run.After(output, "dump MapRoot/Build/Train(Clone)"));
         Assert.Equal(new[] { 133.54f, 153.54f, 133.54f }, player);
     }
 
-    static string After(string output, string command) => output.Substring(output.LastIndexOf("> " + command));
 }

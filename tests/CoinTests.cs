@@ -6,16 +6,14 @@ public class CoinTests
 {
     static int Count(string output, string pattern) => Regex.Matches(output, pattern).Count;
 
-    static string After(string output, string command) => output.Substring(output.LastIndexOf("> " + command));
-
     [Fact]
     public void WalkTheTrailHireAWandererAndPayTheMainSchool()
     {
         string output = Run.Game(Run.Play + "; down D; wait 11.2; up D; wait 1; dump BoxManager; tap S; wait 4; dump MapRoot/Student"
             + "; down D; wait 0.5; up D; wait 0.5; down S; wait 3; up S; wait 3; dump MapRoot/Build");
-        Assert.True(Count(After(output, "dump BoxManager"), "PurseCoin") >= 20);
-        Assert.Contains("Tie x=", After(output, "dump MapRoot/Student"));
-        string build = After(output, "dump MapRoot/Build");
+        Assert.True(Count(Run.After(output, "dump BoxManager"), "PurseCoin") >= 20);
+        Assert.Contains("Tie x=", Run.After(output, "dump MapRoot/Student"));
+        string build = Run.After(output, "dump MapRoot/Build");
         Assert.Contains("School_1(Clone) x=150", build);
         Assert.Contains("Shop_Hunter(Clone) x=157", build);
         Assert.Contains("Shop_Engineer(Clone) x=143", build);
@@ -29,12 +27,12 @@ public class CoinTests
             + "; press GameRoot/Canvas/PEInputWnd/Right; wait 11.7; release GameRoot/Canvas/PEInputWnd/Right; wait 0.5; dump BoxManager"
             + "; down S; wait 1; up S; wait 0.1; dump GameRoot/AudioManaqer; wait 2; dump BoxManager; dump MapRoot/Build");
         Assert.Contains("playing=Upset", output.Substring(output.IndexOf("> dump GameRoot/AudioManaqer")).Split("> dump MapRoot/Prop")[0]);
-        Assert.Equal(22, Count(After(output, "dump MapRoot/Prop").Split("> press")[0], "Coin\\(Clone\\)"));
+        Assert.Equal(22, Count(Run.After(output, "dump MapRoot/Prop").Split("> press")[0], "Coin\\(Clone\\)"));
         string[] purses = Regex.Split(output, "> dump BoxManager").Skip(1).ToArray();
         int before = Count(purses[0].Split("> down S")[0], "PurseCoin");
         Assert.True(before >= 20);
-        Assert.Contains("playing=Upset", After(output, "dump GameRoot/AudioManaqer"));
+        Assert.Contains("playing=Upset", Run.After(output, "dump GameRoot/AudioManaqer"));
         Assert.Equal(before, Count(purses[1], "PurseCoin"));
-        Assert.Contains("School_0(Clone)", After(output, "dump MapRoot/Build"));
+        Assert.Contains("School_0(Clone)", Run.After(output, "dump MapRoot/Build"));
     }
 }

@@ -5,8 +5,6 @@ public class MenuTests
 {
     const string Setting = "GameRoot/Canvas/SettingWnd/";
 
-    static string After(string output, string command) => output.Substring(output.LastIndexOf("> " + command));
-
     [Fact]
     public void EscapePausesAndSavedSettingsAreKeptAcrossARestartAndExitEndsTheProgram()
     {
@@ -31,7 +29,7 @@ public class MenuTests
         string save = Run.NewSaveDir();
         File.WriteAllText(Path.Combine(save, "ArchivesData_SO.json"), "{\"end\": [false, false, false, false, false, true]}");
         string output = Run.Game("wait 1; click GameRoot/Canvas/FrontWnd/Gallery; dump GameRoot/Canvas", 1, save);
-        string canvas = After(output, "dump GameRoot/Canvas");
+        string canvas = Run.After(output, "dump GameRoot/Canvas");
         Assert.DoesNotContain("FrontWnd", canvas);
         Assert.Contains("End4 x=0\n        Picture x=0 color=RGBA(0.500, 0.500, 0.500, 1.000)\n          Lock x=0", canvas);
         Assert.Contains("End5 x=0\n        Picture x=0\n", canvas);

@@ -5,17 +5,15 @@ using Xunit;
 
 public class NightTests
 {
-    static string After(string output, string command) => output.Substring(output.LastIndexOf("> " + command));
-
     [Fact]
     public void DawnCountsTheDayAndSavesAndTheNextNightSendsAWaveToTheTown()
     {
         string save = Run.NewSaveDir();
         string output = Run.Game(Run.Play + "; wait 250; dump GameRoot/Canvas/DayWnd; wait 200; dump MapRoot/Enemy", 1, save);
-        Assert.Contains("Text x=0 \"2\"", After(output, "dump GameRoot/Canvas/DayWnd"));
+        Assert.Contains("Text x=0 \"2\"", Run.After(output, "dump GameRoot/Canvas/DayWnd"));
         Assert.Contains("\"day\": 2", File.ReadAllText(Path.Combine(save, "ArchivesData_SO.json")));
         Assert.Matches(@"敌人数量[1-9]", output);
-        var xs = Regex.Matches(After(output, "dump MapRoot/Enemy"), @"(FlagMan|Enemy_\w+)\(Clone\)\d+ x=([\d.]+)").Select(m => float.Parse(m.Groups[2].Value));
+        var xs = Regex.Matches(Run.After(output, "dump MapRoot/Enemy"), @"(FlagMan|Enemy_\w+)\(Clone\)\d+ x=([\d.]+)").Select(m => float.Parse(m.Groups[2].Value));
         Assert.Contains(xs, x => x > 120 && x < 180);
     }
 
@@ -24,7 +22,7 @@ public class NightTests
     {
         string save = Run.NewSaveDir();
         string output = Run.Game(Run.Play + "; down A; wait 2; up A; wait 480; dump GameRoot/Canvas/EndWnd", 1, save);
-        Assert.Contains("Label x=0 \"DE - 灯火将熄\"", After(output, "dump GameRoot/Canvas/EndWnd"));
+        Assert.Contains("Label x=0 \"DE - 灯火将熄\"", Run.After(output, "dump GameRoot/Canvas/EndWnd"));
         Assert.Matches(@"""end"": \[\s*false,\s*false,\s*false,\s*false,\s*false,\s*true", File.ReadAllText(Path.Combine(save, "ArchivesData_SO.json")));
     }
 
@@ -36,9 +34,9 @@ public class NightTests
             + "; down S; wait 1; up S; wait 1; dump GameRoot/Canvas; down A; wait 1; up A; wait 1; dump MapRoot/Student/Player(Clone)0; dump Main Camera", 2);
         Assert.Contains("Fill x=960 fill=0.34", output.Substring(output.IndexOf("> dump GameRoot/Canvas/ShootWnd")));
         Assert.Contains("Bullet x=", output);
-        Assert.Contains("Fill x=960 fill=0.59", After(output, "dump GameRoot/Canvas/ShootWnd"));
-        Assert.DoesNotContain("ShootWnd", After(output, "dump GameRoot/Canvas"));
-        string player = Regex.Match(After(output, "dump MapRoot/Student"), @"x=([\d.]+)").Groups[1].Value;
+        Assert.Contains("Fill x=960 fill=0.59", Run.After(output, "dump GameRoot/Canvas/ShootWnd"));
+        Assert.DoesNotContain("ShootWnd", Run.After(output, "dump GameRoot/Canvas"));
+        string player = Regex.Match(Run.After(output, "dump MapRoot/Student"), @"x=([\d.]+)").Groups[1].Value;
         Assert.Contains("Main Camera x=" + player, output);
         Assert.NotEqual("160", player);
     }

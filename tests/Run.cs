@@ -30,6 +30,9 @@ public static class Run
         return output;
     }
 
+    /// <summary>The output from the last run of a command on.</summary>
+    public static string After(string output, string command) => output.Substring(output.LastIndexOf("> " + command));
+
     /// <summary>What each run of a command printed, in order.</summary>
     public static List<string> Outputs(string output, string command) =>
         output.Split("\n> ").Skip(1).Where(s => s == command || s.StartsWith(command + "\n")).Select(s => s.Substring(command.Length)).ToList();

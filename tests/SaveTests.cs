@@ -4,8 +4,6 @@ using Xunit;
 
 public class SaveTests
 {
-    static string After(string output, string command) => output.Substring(output.LastIndexOf("> " + command));
-
     [Fact]
     public void ContinueBringsBackTheGameSavedAtDawn()
     {
@@ -15,7 +13,7 @@ public class SaveTests
         Assert.Contains("\"day\": 2", file);
         int wealth = int.Parse(Regex.Match(file, "\"wealth\": (\\d+)").Groups[1].Value);
         string output = Run.Game("wait 1; click GameRoot/Canvas/FrontWnd/Continue; wait 3; dump; wait 1; quit", 1, save);
-        string dump = After(output, "dump");
+        string dump = Run.After(output, "dump");
         Assert.DoesNotContain("FrontWnd", dump);
         Assert.Contains("Text x=0 \"2\"", dump);
         Assert.Contains("School_1(Clone) x=150", dump);

@@ -40,7 +40,7 @@ public class SchoolTests
         foreach (var s in new[] { "School_5(Clone) x=150", "Workshop(Clone) x=149", "WarriorPost(Clone) x=145.8", "WarriorPost(Clone) x=154.2" })
             Assert.Contains(s, b[7]);
         // one lamp beside each school level and one beside the horn (x 124.86): not one more for the saved horn lamp
-        var lamps = Xs(b[7] + After(output, "dump MapRoot/BackGround"), "StreetLamp(Clone)");
+        var lamps = Xs(b[7] + Run.After(output, "dump MapRoot/BackGround"), "StreetLamp(Clone)");
         Assert.Equal(5, lamps.Count(x => Math.Abs(x - 150) is >= 4 and <= 5));
         Assert.Equal(1, lamps.Count(x => Math.Abs(x - 124.86) is >= 1.5 and <= 2.5));
         Assert.Equal(6, lamps.Length);
@@ -88,11 +88,10 @@ public class SchoolTests
         Assert.Equal(6, Regex.Matches(Run.Outputs(output, "dump BoxManager/MeetFrame")[0], "MeetSlot").Count);
         var camera = Run.Outputs(output, "dump Main Camera").Select(d => Xs(d, "Main Camera")[0]).ToArray();
         Assert.True(Math.Abs(camera[0] - 67.9) < 2 && Math.Abs(camera[1] - 107.7) < 2 && Math.Abs(camera[2] - 207.8) < 2 && Math.Abs(camera[3] - 124.75) < 2, string.Join(" ", camera));
-        string students = After(output, "dump MapRoot/Student");
+        string students = Run.After(output, "dump MapRoot/Student");
         foreach (var n in new[] { 10, 11, 12 })
             Assert.Matches($@"Soldier\(Clone\){n} x=[\d.]+\n.*\n\s+Tie", students);
         Assert.DoesNotMatch(@"Soldier\(Clone\)1 x=[\d.]+\n.*\n\s+Tie", students);
     }
 
-    static string After(string output, string command) => output.Substring(output.LastIndexOf("> " + command));
 }

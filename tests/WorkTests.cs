@@ -9,12 +9,10 @@ public class WorkTests
         + "; down S; wait 3; up S; wait 2; down D; wait 2; up D; wait 0.5; down S; wait 2; up S; wait 1"
         + "; down A; wait 3.5; up A; wait 0.5; down S; wait 2; up S; wait 10";
 
-    static string After(string output, string command) => output.Substring(output.LastIndexOf("> " + command));
-
     [Fact]
     public void PaidShopsLayToolsThatHiredStudentsTakeAsTheirJob()
     {
-        string students = After(Run.Game(Shops + "; dump MapRoot/Student"), "dump MapRoot/Student");
+        string students = Run.After(Run.Game(Shops + "; dump MapRoot/Student"), "dump MapRoot/Student");
         Assert.Matches(@"Soldier\(Clone\)\d+ Hunter x=[\d.]+\n(.*\n){2}\s+Weapon x=[\d.]+ mesh=Tool_Hunter", students);
         Assert.Matches(@"Soldier\(Clone\)\d+ Engineer x=[\d.]+\n(.*\n){2}\s+Weapon x=[\d.]+ mesh=Tool_Engineer", students);
         Assert.Equal(2, Regex.Matches(students, "mesh=Tool_").Count);
@@ -26,8 +24,8 @@ public class WorkTests
         string output = Run.Game(Shops + "; down D; wait 5.3; up D; wait 0.5; down S; wait 1; up S; wait 1; dump MapRoot/Tree"
             + "; down D; wait 1.6; up D; wait 0.5; down S; wait 2; up S; wait 30; dump MapRoot/Build; dump MapRoot/Tree");
         Assert.Contains("Tree(Clone) x=163\n    Marker(Clone)", output);
-        Assert.Contains("Wall_1(Clone) x=171", After(output, "dump MapRoot/Build"));
-        Assert.DoesNotContain("Tree(Clone) x=163\n", After(output, "dump MapRoot/Tree"));
+        Assert.Contains("Wall_1(Clone) x=171", Run.After(output, "dump MapRoot/Build"));
+        Assert.DoesNotContain("Tree(Clone) x=163\n", Run.After(output, "dump MapRoot/Tree"));
     }
 
     [Fact]
