@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Xunit;
 
 public class MenuTests
@@ -57,5 +58,13 @@ public class MenuTests
         Assert.Contains("playing=Signal of Abydos@Music:0.8", music[1]);
         Assert.DoesNotContain("Signal of Abydos", music[2]);
         Assert.Contains("playing=Water Drop@Music:0.5", music[2]);
+    }
+
+    [Fact]
+    public void ASoundWithSpaceFadesWithItsDistanceFromTheCamera()
+    {
+        // the night's first alarm sounds at the left flag (x 138), 8.88 from the camera on the player (x 146.88): 1 - 8.88 * 2 / 20
+        string output = Run.Game(Run.Play + "; down D; wait 11.2; up D; wait 340" + string.Concat(Enumerable.Repeat("; wait 0.5; dump GameRoot/AudioManaqer", 40)));
+        Assert.Contains("playing=UI_Alarm@Sound:0.11", output);
     }
 }
