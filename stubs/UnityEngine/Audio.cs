@@ -63,7 +63,6 @@ namespace UnityEngine.Audio
             values[name] = value;
             return true;
         }
-        public bool GetFloat(string name, out float value) => values.TryGetValue(name, out value);
     }
 
     public class AudioMixerGroup : Object

@@ -32,10 +32,8 @@ namespace UnityEngine
         {
             Input.NextFrame();
             SceneManagement.SceneManager.Process();
-            Time.unscaledDeltaTime = deltaTime;
             Time.deltaTime = deltaTime * Time.timeScale;
             Time.time += Time.deltaTime;
-            Time.frameCount++;
             var list = behaviours.ToList();
             foreach (var b in list)
                 if (b is MonoBehaviour mb && mb.live && !mb.started)
@@ -44,11 +42,11 @@ namespace UnityEngine
                     Send(mb, "Start");
                 }
             foreach (var b in list)
-                if (b.live && b is MonoBehaviour && ((MonoBehaviour)b).started) Send((MonoBehaviour)b, "Update");
+                if (b.live && b is MonoBehaviour mb && mb.started) Send(mb, "Update");
             foreach (var b in list)
                 if (b.live) b.Tick(deltaTime);
             foreach (var b in list)
-                if (b.live && b is MonoBehaviour && ((MonoBehaviour)b).started) Send((MonoBehaviour)b, "LateUpdate");
+                if (b.live && b is MonoBehaviour mb && mb.started) Send(mb, "LateUpdate");
             while (destroyQueue.Count > 0)
             {
                 var obj = destroyQueue[0];
@@ -82,8 +80,7 @@ namespace UnityEngine
 
     public static class Time
     {
-        public static float deltaTime, unscaledDeltaTime, time, timeScale = 1;
-        public static int frameCount;
+        public static float deltaTime, time, timeScale = 1;
     }
 
     public enum KeyCode

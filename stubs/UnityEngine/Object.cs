@@ -44,7 +44,7 @@ namespace UnityEngine
             return original is Component ? (T)map[original] : (T)(Object)clone;
         }
 
-        public static void Destroy(Object obj, float t = 0)
+        public static void Destroy(Object obj)
         {
             if (obj) Engine.destroyQueue.Add(obj);
         }
@@ -305,7 +305,6 @@ namespace UnityEngine
         }
 
         public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 
         public Transform Find(string path)
         {

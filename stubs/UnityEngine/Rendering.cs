@@ -45,20 +45,12 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         public TextureFormat format;
-        public int width, height;
         Color[] pixels = new Color[0];
 
         Texture2D() { }
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
-        {
-            this.width = width;
-            this.height = height;
-            format = textureFormat;
-            pixels = new Color[width * height];
-        }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) => format = textureFormat;
 
         public void SetPixels(Color[] colors) => pixels = (Color[])colors.Clone();
-        public Color GetPixel(int x, int y) => pixels[y * width + x];
         public void Apply() { }
     }
 

@@ -7,11 +7,9 @@ namespace UnityEngine
 {
     public class AsyncOperation
     {
-        public bool isDone;
         public event Action<AsyncOperation> completed;
         internal void Complete()
         {
-            isDone = true;
             completed?.Invoke(this);
         }
     }
