@@ -22,6 +22,7 @@ public class AlterBuild : BuildBase
     {
         base.Init();
         BattleManager.OnDawn += OnDawn;
+        Level = 0;
         foreach (var item in parts)
         {
             item.SetActive(false);

@@ -331,6 +331,9 @@ public class BattleManager : Singleton<BattleManager>, Archives
     private void OnDestroy()
     {
         LogicalTick -= SetLightColor;
+        //上一局的回调不带入下一局
+        LogicalTick = null;
+        OnDawn = null;
     }
 
     void Update()
@@ -413,7 +416,7 @@ public class BattleManager : Singleton<BattleManager>, Archives
         }
         float progress = (time % dayTime) / (dayTime ); // 0~1 通过color1的比例
         (light as Light).color = color1 * (1 - progress) + color2 * progress;
-        light.transform.localEulerAngles = new Vector3(45, -225 + Mathf.Abs(dayTime * 2 - time) * (90 / (dayTime * 2)), 0);
+        light.transform.localEulerAngles = new Vector3(45, -225 + Mathf.Abs(dayTime * 2 - time) * (90f / (dayTime * 2)), 0);
         float progress1 = Time.deltaTime * 4;
         float colorScale = 1 - 0.5f * Mathf.Abs(time - dayTime) / dayTime;
         float fScale = AfforestManager.CameraAfforestScale();

@@ -78,6 +78,7 @@ public partial class BoxManager : Singleton<BoxManager>,Archives
     private void Start()
     {
         Archives.list.Add(this);
+        pyroxene = 0;
         for (int i = 0; i < 20; i++)
             Instantiate(Instance.prefab2, Instance.meetFrameRoot.position + new Vector3(0, 2, 0), Quaternion.Euler(-90, 0, 0), Instance.meetFrameRoot);
         WndRootTool.SetActive(meetFrameRoot, false);

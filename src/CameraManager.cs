@@ -18,7 +18,7 @@ public partial class CameraManager : Singleton<CameraManager>
         resolution = (float)Screen.width / Screen.height;
         camera = Camera.main;
         GameRoot.CreateTimer(Instance.InitFow, 0.5f);
-        Instance.sunMoon.SetFloat("Scale", 1 / (BattleManager.Instance.dayTime * 2));
+        Instance.sunMoon.SetFloat("Scale", 1f / (BattleManager.Instance.dayTime * 2));
     }
     public static void UpdateMoon(bool isBloodMoon)
     {

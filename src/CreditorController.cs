@@ -100,7 +100,7 @@ public class CreditorController : Singleton<CreditorController>
         }
 
 
-        if (nextPos > 0)
+        if (nextPos >= 0)
         {
             var pos = transform.position;
             pos.x += Mathf.Sign(nextPos - pos.x) * speed * Time.deltaTime;

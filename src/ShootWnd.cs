@@ -35,10 +35,10 @@ public class ShootWnd : WindowRoot<ShootWnd>
         BattleManager.Player.Move(fireRoot.position.x, 0.1f);
 
         WndRootTool.SetText(guide.GetChild(0).GetChild(0), isLeft ? "→" : "←");
-        WndRootTool.SetText(guide.GetChild(0).GetChild(1), isLeft ? "加大力度" : "降低力度");
+        WndRootTool.SetText(guide.GetChild(0).GetChild(1), "降低力度");
 
         WndRootTool.SetText(guide.GetChild(1).GetChild(0), isLeft ? "←" : "→");
-        WndRootTool.SetText(guide.GetChild(1).GetChild(1), isLeft ? "加大力度" : "降低力度");
+        WndRootTool.SetText(guide.GetChild(1).GetChild(1), "加大力度");
     }
     private void Update()
     {

@@ -1,3 +1,5 @@
+using UnityEngine;
+
 /// <summary>
 /// 贡品箱(向债主还债)
 /// </summary>
@@ -11,13 +13,9 @@ public class TributeBuild : BuildBase
     /// </summary>
     public void Set()
     {
-        debt = resMeet = BoxManager.RepayDebts();
+        debt = resMeet = Mathf.Min(BoxManager.RepayDebts(), BoxManager.Instance.meetFrameRoot.childCount);
         repay = 0;
         canOperate = true;
-    }
-    public override void Submit()
-    {
-        repay++;
     }
     /// <summary>
     /// 还清,债主离开
@@ -25,6 +23,7 @@ public class TributeBuild : BuildBase
     protected override void Operate()
     {
         canOperate = false;
+        repay = debt;
         CreditorController.Instance.CompletePayment();
     }
 }
