@@ -272,7 +272,6 @@ public class BattleManager : Singleton<BattleManager>, Archives
     {
         Archives.list.Add(this);
         day = 1;
-        DayWnd.Refresh(day);
         CameraManager.UpdateSun();
 
         groundRoot = GameObject.Find("MapRoot/Ground").transform;

@@ -9,8 +9,6 @@ public class KVP<K, V>
     public K key;
     public V value;
 
-    public KVP() { }
-
     public KVP(K key, V value)
     {
         this.key = key;

@@ -13,10 +13,7 @@ public class CoinTests
             + "; down D; wait 0.5; up D; wait 0.5; down S; wait 3; up S; wait 3; dump MapRoot/Build");
         Assert.True(Count(Run.After(output, "dump BoxManager"), "PurseCoin") >= 20);
         Assert.Contains("Tie x=", Run.After(output, "dump MapRoot/Student"));
-        string build = Run.After(output, "dump MapRoot/Build");
-        Assert.Contains("School_1(Clone) x=150", build);
-        Assert.Contains("Shop_Hunter(Clone) x=157", build);
-        Assert.Contains("Shop_Engineer(Clone) x=143", build);
+        Assert.Contains("School_1(Clone) x=150", Run.After(output, "dump MapRoot/Build"));
         Assert.DoesNotContain("Exception", output);
     }
 

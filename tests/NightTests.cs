@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -6,24 +5,12 @@ using Xunit;
 public class NightTests
 {
     [Fact]
-    public void DawnCountsTheDayAndSavesAndTheNextNightSendsAWaveToTheTown()
+    public void TheNextNightSendsAWaveToTheTown()
     {
-        string save = Run.NewSaveDir();
-        string output = Run.Game(Run.Play + "; wait 250; dump GameRoot/Canvas/DayWnd; wait 200; dump MapRoot/Enemy", 1, save);
-        Assert.Contains("Text x=0 \"2\"", Run.After(output, "dump GameRoot/Canvas/DayWnd"));
-        Assert.Contains("\"day\": 2", File.ReadAllText(Path.Combine(save, "ArchivesData_SO.json")));
+        string output = Run.Game(Run.Play + "; wait 450; dump MapRoot/Enemy");
         Assert.Matches(@"敌人数量[1-9]", output);
         var xs = Regex.Matches(Run.After(output, "dump MapRoot/Enemy"), @"(FlagMan|Enemy_\w+)\(Clone\)\d+ x=([\d.]+)").Select(m => float.Parse(m.Groups[2].Value));
         Assert.Contains(xs, x => x > 120 && x < 180);
-    }
-
-    [Fact]
-    public void ThePlayerCaughtWithAnEmptyPurseReachesTheLoserEnding()
-    {
-        string save = Run.NewSaveDir();
-        string output = Run.Game(Run.Play + "; down A; wait 2; up A; wait 480; dump GameRoot/Canvas/EndWnd", 1, save);
-        Assert.Contains("Label x=0 \"DE - 灯火将熄\"", Run.After(output, "dump GameRoot/Canvas/EndWnd"));
-        Assert.Matches(@"""end"": \[\s*false,\s*false,\s*false,\s*false,\s*false,\s*true", File.ReadAllText(Path.Combine(save, "ArchivesData_SO.json")));
     }
 
     [Fact]

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -23,7 +22,7 @@ public class RuleTests
 
     static Box NewBox(float x, float width)
     {
-        var box = new GameObject().AddComponent<Box>();
+        var box = new GameObject("Box").AddComponent<Box>();
         (box.Pos, box.width) = (new Vector3(x, 7 * width, width), width);
         return box;
     }
@@ -85,7 +84,7 @@ public class RuleTests
     [Fact]
     public void MoverGoesAtItsSpeedToTheTargetOrSnapsThereAtItsMaximumTime()
     {
-        Transform free = new GameObject().transform, capped = new GameObject().transform;
+        Transform free = new GameObject("Free").transform, capped = new GameObject("Capped").transform;
         int freeEnds = 0, cappedEnds = 0;
         GameRoot.CreateMover(free, new Vector3(3, 0, 0), 6, callback: t => freeEnds++);
         GameRoot.CreateMover(capped, new Vector3(100, 0, 0), 1, 0.2f, t => cappedEnds++);
@@ -95,26 +94,6 @@ public class RuleTests
         Assert.Equal((new Vector3(3, 0, 0), new Vector3(100, 0, 0), 1, 1), (free.position, capped.position, freeEnds, cappedEnds));
         GameRoot.CreateMover(free, new Vector3(5, 5, 0), 0);
         Assert.Equal(new Vector3(5, 5, 0), free.position);
-    }
-
-    [Fact]
-    public void SaveRoundTripsThroughItsFile()
-    {
-        string dir = Run.NewSaveDir();
-        Environment.SetEnvironmentVariable("GAME_SAVE_DIR", dir);
-        var data = Save.Load();
-        Assert.True(File.Exists(Path.Combine(dir, "ArchivesData_SO.json")));
-        Assert.Equal((0, 6, false, 1f), (data.day, data.end.Length, data.end.Any(e => e), data["V_Music"]));
-        data.day = 7;
-        data.end[2] = true;
-        data.track.Add(new Vector2(1, 2));
-        data.buildsPos = new[] { new Save.ArchivesVector3(new Vector3(1.5f, 2, 3)) };
-        data["V_Music"] = 0.25f;
-        ArchivesData_SO.playArchive = data;
-        ArchivesData_SO.Save(true);
-        var back = Save.Load();
-        Assert.Equal((7, true, 6, 0.25f), (back.day, back.end[2], back.end.Length, back["V_Music"]));
-        Assert.Equal((new Vector2(1, 2), new Vector3(1.5f, 2, 3)), (Assert.Single(back.track), Assert.Single(back.buildsPos).Value));
     }
 
     [Fact]

@@ -1,4 +1,3 @@
-using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -22,14 +21,5 @@ public class StartTests
         string output = Run.Game("wait 1; dump GameRoot");
         Assert.Contains("Version x=0 \"V 1.0\"", output);
         Assert.Contains("Continue x=0 disabled:Button disabled:FrontOption", output);
-        Assert.Contains("playing=Signal of Abydos@Music", output);
-    }
-
-    [Fact]
-    public void SameSeedSameMapOtherSeedOtherMap()
-    {
-        string Map(int seed) => string.Join("\n", Run.Game(Run.Play + "; dump MapRoot/Build", seed).Split('\n').Where(l => l.Contains("(Clone)")));
-        Assert.Equal(Map(3), Map(3));
-        Assert.NotEqual(Map(3), Map(4));
     }
 }

@@ -14,8 +14,6 @@ namespace BaseLibrary
         {
             public float x, y, z;
 
-            public ArchivesVector3() { }
-
             public ArchivesVector3(Vector3 value)
             {
                 x = value.x;

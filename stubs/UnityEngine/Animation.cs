@@ -13,7 +13,6 @@ namespace UnityEngine
         AnimationClip current;
         string state;
         float normalized;
-        Dictionary<string, float> parameters = new Dictionary<string, float>();
 
         public RuntimeAnimatorController runtimeAnimatorController => new RuntimeAnimatorController { animationClips = clips.ToArray() };
 
@@ -28,7 +27,7 @@ namespace UnityEngine
         /// <summary>A state without a clip counts as played through.</summary>
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { normalizedTime = current == null ? 1 : normalized };
 
-        public void SetFloat(string name, float value) => parameters[name] = value;
+        public void SetFloat(string name, float value) { }
 
         /// <summary>As Unity's: turned off, the animator forgets its state.</summary>
         internal override void OnLive(bool on)

@@ -49,7 +49,6 @@ namespace UnityEngine.Audio
     public class AudioMixer : Object
     {
         List<AudioMixerGroup> groups = new List<AudioMixerGroup>();
-        Dictionary<string, float> values = new Dictionary<string, float>();
 
         /// <summary>Stand-in only: a mixer with these groups.</summary>
         public AudioMixer(params string[] groupNames)
@@ -58,11 +57,7 @@ namespace UnityEngine.Audio
         }
 
         public AudioMixerGroup[] FindMatchingGroups(string subPath) => groups.Where(g => g.name.Contains(subPath)).ToArray();
-        public bool SetFloat(string name, float value)
-        {
-            values[name] = value;
-            return true;
-        }
+        public bool SetFloat(string name, float value) => true;
     }
 
     public class AudioMixerGroup : Object

@@ -85,8 +85,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None, A, D, J, S, W, Space, LeftShift, LeftArrow, RightArrow, UpArrow, DownArrow,
-        Alpha1, Alpha2, Alpha3, Alpha4, Escape, F10,
+        A, D, J, S, Space, LeftArrow, RightArrow, DownArrow, Escape, F10,
     }
 
     public static class Input

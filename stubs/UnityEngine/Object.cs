@@ -74,7 +74,6 @@ namespace UnityEngine
         internal List<Component> components = new List<Component>();
         internal bool activeSelf_ = true, inScene, keep;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
         internal GameObject(string name, bool scene, bool rect = false)
         {
@@ -88,7 +87,6 @@ namespace UnityEngine
         }
 
         public Transform transform => (Transform)components[0];
-        public GameObject gameObject => this;
         public bool activeSelf => activeSelf_;
         public bool activeInHierarchy => activeSelf_ && (transform.parent == null ? inScene : transform.parent.gameObject.activeInHierarchy);
 

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: data-only cameras, lights, materials, textures, sprites,
 // meshes, renderers, particles, rigidbodies and canvases. Nothing is drawn.
-using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
@@ -24,16 +23,14 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        internal Dictionary<string, object> properties = new Dictionary<string, object>();
-        public void SetColor(string name, Color value) => properties[name] = value;
-        public void SetTexture(string name, Texture value) => properties[name] = value;
+        public void SetColor(string name, Color value) { }
+        public void SetTexture(string name, Texture value) { }
     }
 
     public class MaterialPropertyBlock
     {
-        internal Dictionary<string, object> properties = new Dictionary<string, object>();
-        public void SetFloat(string name, float value) => properties[name] = value;
-        public void SetTexture(string name, Texture value) => properties[name] = value;
+        public void SetFloat(string name, float value) { }
+        public void SetTexture(string name, Texture value) { }
     }
 
     public class Texture : Object
@@ -45,12 +42,11 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         public TextureFormat format;
-        Color[] pixels = new Color[0];
 
         Texture2D() { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) => format = textureFormat;
 
-        public void SetPixels(Color[] colors) => pixels = (Color[])colors.Clone();
+        public void SetPixels(Color[] colors) { }
         public void Apply() { }
     }
 
@@ -66,11 +62,10 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public Material[] sharedMaterials = new Material[0];
-        MaterialPropertyBlock block = new MaterialPropertyBlock();
 
         public Material[] materials => (Material[])sharedMaterials.Clone();
-        public void GetPropertyBlock(MaterialPropertyBlock properties) => properties.properties = new Dictionary<string, object>(block.properties);
-        public void SetPropertyBlock(MaterialPropertyBlock properties) => block.properties = new Dictionary<string, object>(properties.properties);
+        public void GetPropertyBlock(MaterialPropertyBlock properties) { }
+        public void SetPropertyBlock(MaterialPropertyBlock properties) { }
     }
 
     public class MeshRenderer : Renderer
