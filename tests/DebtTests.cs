@@ -17,24 +17,20 @@ public class DebtTests
     [Fact]
     public void ADebtPaidOffByDawnReachesTheDawnEndingAndTheNextGameStartsWithItsOwnPurseAndDebt()
     {
-        string save = Run.RichSave(1, 5);
-        string file = Path.Combine(save, "ArchivesData_SO.json");
-        File.WriteAllText(file, File.ReadAllText(file).Replace("\"debt\": 156", "\"debt\": 0"));
+        string save = Run.RichSave(1, 5, 0);
         string output = Run.Game("wait 1; click GameRoot/Canvas/FrontWnd/Continue; wait 250; dump GameRoot/Canvas/EndWnd"
             + "; click GameRoot/Canvas/EndWnd/Back; " + Run.Play + "; tap S; wait 245", 1, save);
         Assert.Contains("Label x=0 \"NE - 黎明将至\"", Run.After(output, "dump GameRoot/Canvas/EndWnd"));
         // the five coins stay with the first game; one dawn's interest on the new debt
         Assert.DoesNotContain("Exception", output);
-        Assert.Contains("\"debt\": 156", File.ReadAllText(file));
+        Assert.Contains("\"debt\": 156", File.ReadAllText(Path.Combine(save, "ArchivesData_SO.json")));
     }
 
     [Fact]
     public void TheBoxAsksNoMoreThanItsFrameHoldsAndKeepsOnlyAFinishedPayment()
     {
         // seed 1, day 2 with a debt of 300 (312 after the dawn): the day's 21 coins are more than the frame's 20
-        string save = Run.RichSave(1, 40);
-        string file = Path.Combine(save, "ArchivesData_SO.json");
-        File.WriteAllText(file, File.ReadAllText(file).Replace("\"debt\": 156", "\"debt\": 300"));
+        string save = Run.RichSave(1, 40, 300);
         string output = Run.Game(Run.Continue + "; down D; wait 8.2; up D; wait 50; down S; wait 2.6; up S; wait 1"
             + "; down S; wait 10; up S; wait 30; dump Creditor_Yellow(Clone); wait 40", 1, save);
         Assert.DoesNotContain("Exception", output);

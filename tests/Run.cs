@@ -37,13 +37,14 @@ public static class Run
     public static List<string> Outputs(string output, string command) =>
         output.Split("\n> ").Skip(1).Where(s => s == command || s.StartsWith(command + "\n")).Select(s => s.Substring(command.Length)).ToList();
 
-    /// <summary>A game on a seed saved at the dawn of day 2 with this many coins in the purse; Continue brings it back.</summary>
-    public static string RichSave(int seed = 1, int coins = 100)
+    /// <summary>A game on a seed saved at the dawn of day 2 with this many coins in the purse and this debt (156 as played); Continue brings it back.</summary>
+    public static string RichSave(int seed = 1, int coins = 100, int debt = 156)
     {
         string save = NewSaveDir();
         Game(Play + "; wait 245", seed, save);
         string file = Path.Combine(save, "ArchivesData_SO.json");
-        File.WriteAllText(file, Regex.Replace(File.ReadAllText(file), "\"wealth\": \\d+", "\"wealth\": " + coins));
+        string text = Regex.Replace(File.ReadAllText(file), "\"wealth\": \\d+", "\"wealth\": " + coins);
+        File.WriteAllText(file, Regex.Replace(text, "\"debt\": \\d+", "\"debt\": " + debt));
         return save;
     }
 
