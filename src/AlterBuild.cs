@@ -22,7 +22,8 @@ public class AlterBuild : BuildBase
     {
         base.Init();
         BattleManager.OnDawn += OnDawn;
-        Level = 0;
+        int saved = ArchivesData_SO.playArchive.alterLevel;
+        Level = ArchivesData_SO.playArchive.alterLevel = 0;
         foreach (var item in parts)
         {
             item.SetActive(false);
@@ -30,7 +31,7 @@ public class AlterBuild : BuildBase
         //录入存档因此需要手动设置
         if (ArchivesData_SO.isLoad)
         {
-            for (int i = 0; i < ArchivesData_SO.playArchive.alterLevel; i++)
+            for (int i = 0; i < saved; i++)
             {
                 UpdateLevel(true);
             }

@@ -15,9 +15,11 @@ public class EndingTests
         string menu = Run.Outputs(output, "dump GameRoot")[0];
         Assert.Contains("FrontWnd x=0", menu);
         Assert.DoesNotContain("EndWnd", menu);
+        Assert.DoesNotContain("DayWnd", menu);
         Assert.Contains("playing=Signal of Abydos@Music", menu);
         string battle = Run.Outputs(output, "dump")[0];
         Assert.DoesNotContain("FrontWnd", battle);
+        Assert.DoesNotMatch(@"DayWnd x=0\n\s+Text x=0 ""(?!1"")", battle);
         Assert.Single(Regex.Matches(battle, @"^BattleManager", RegexOptions.Multiline));
         Assert.Single(Regex.Matches(battle, @"Player\(Clone\)\d+ x="));
         Assert.DoesNotContain("Exception", output);

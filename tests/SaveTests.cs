@@ -21,4 +21,17 @@ public class SaveTests
         Assert.Equal(wealth, Regex.Matches(dump, "PurseCoin").Count);
         Assert.Contains("债务156 156", output);
     }
+
+    [Fact]
+    public void ContinueBringsBackTheSavedAlterLevelAndANewGameStartsItsAlterAtLevelZero()
+    {
+        string save = Run.RichSave();
+        string file = Path.Combine(save, "ArchivesData_SO.json");
+        File.WriteAllText(file, Regex.Replace(File.ReadAllText(file), "\"alterLevel\": \\d+", "\"alterLevel\": 3"));
+        // level 3 comes back; the load's dawn takes one away
+        string output = Run.Game("wait 1; click GameRoot/Canvas/FrontWnd/Continue; wait 3; dump MapRoot/Build/Alter(Clone)", 1, save);
+        Assert.Equal(2, Regex.Matches(Run.After(output, "dump"), @"Part\d").Count);
+        Run.Game(Run.Play + "; wait 245", 1, save);
+        Assert.Contains("\"alterLevel\": 0", File.ReadAllText(file));
+    }
 }
