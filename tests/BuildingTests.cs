@@ -16,7 +16,7 @@ public class BuildingTests
     const string ToLevel2 = ToLevel1 + "; down S; wait 3.5; up S; wait 6";
 
     /// <summary>A copy of a save with its file edited (a run to a dawn rewrites the save, so each test takes its own copy).</summary>
-    static string Edit(string save, Action<JsonNode> edit)
+    internal static string Edit(string save, Action<JsonNode> edit)
     {
         var d = JsonNode.Parse(File.ReadAllText(Path.Combine(save, "ArchivesData_SO.json")));
         edit(d);

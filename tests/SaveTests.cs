@@ -25,9 +25,8 @@ public class SaveTests
     [Fact]
     public void ContinueBringsBackTheSavedAlterLevelAndANewGameStartsItsAlterAtLevelZero()
     {
-        string save = Run.RichSave();
+        string save = BuildingTests.Edit(Run.RichSave(), d => d["alterLevel"] = 3);
         string file = Path.Combine(save, "ArchivesData_SO.json");
-        File.WriteAllText(file, Regex.Replace(File.ReadAllText(file), "\"alterLevel\": \\d+", "\"alterLevel\": 3"));
         // level 3 comes back; the load's dawn takes one away
         string output = Run.Game("wait 1; click GameRoot/Canvas/FrontWnd/Continue; wait 3; dump MapRoot/Build/Alter(Clone)", 1, save);
         Assert.Equal(2, Regex.Matches(Run.After(output, "dump"), @"Part\d").Count);
