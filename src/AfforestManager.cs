@@ -115,7 +115,7 @@ public class AfforestManager : Singleton<AfforestManager>, Archives
     {
         Quaternion quaternion = Quaternion.Euler(90, 0, 0);
         GameObject ground = ResManager.LoadPrefab("Prefab/Map/GroundPlane");
-        ground.GetComponent<MeshRenderer>().materials[0] = BattleManager.Cfg.grid;
+        ground.GetComponent<MeshRenderer>().material = BattleManager.Cfg.grid;
         afforestList = new Afforest[data_SO.afforestList.Length];
         Array.Copy(data_SO.afforestList, afforestList, data_SO.afforestList.Length);
 
@@ -155,7 +155,7 @@ public class AfforestManager : Singleton<AfforestManager>, Archives
         afforestList = new Afforest[BattleManager.MapSize / grid + 6];
         Quaternion quaternion = Quaternion.Euler(90, 0, 0);
         GameObject ground = ResManager.LoadPrefab("Prefab/Map/GroundPlane");
-        ground.GetComponent<MeshRenderer>().materials[0] = BattleManager.Cfg.grid;
+        ground.GetComponent<MeshRenderer>().material = BattleManager.Cfg.grid;
 
         for (int i = -15; i < BattleManager.MapSize + 15; i += 5)
         {
@@ -265,7 +265,7 @@ public class AfforestManager : Singleton<AfforestManager>, Archives
         fuse = 0;
         for (int i = 0; i < otherScoolNum; i++) //如果第i个有效次数，大于这个值就break
         {
-            if (fuse >= 30) break;
+            if (fuse >= 30 || usableForest.Count == 0) break;
             fuse++;
             int elementNum = UnityEngine.Random.Range(0, usableForest.Count); //从elementNum刷一个作为分校区域
             float schoolX = BattleManager.FindSpaceF(new((usableForest[elementNum].y + usableForest[elementNum].x) / 2, 0, 0), (usableForest[elementNum].y - usableForest[elementNum].x) * 0.7f, 8);
@@ -302,7 +302,7 @@ public class AfforestManager : Singleton<AfforestManager>, Archives
         fuse = 0;
         for (int i = 0; i < otherScoolNum; i++) //如果第i个有效次数，大于这个值就break
         {
-            if (fuse >= 30) break;
+            if (fuse >= 30 || usableForest.Count == 0) break;
             Debug.LogWarning("剩余数组长度" + usableForest.Count);
             int elementNum = UnityEngine.Random.Range(0, usableForest.Count); //从elementNum刷一个作为分校区域
             fuse++;
@@ -372,15 +372,15 @@ public class AfforestManager : Singleton<AfforestManager>, Archives
             }
         }
 
-        if (Mathf.Abs(begin - end) > 2)
+        if (begin != -1 && Mathf.Abs(begin - end) > 2)
         {
             forest.Add(new(Mathf.Round(begin * 10) / 10f, Mathf.Round(end * 10) / 10f));
         }
 
-        if (forest[^1].y < BattleManager.MapSize && plain[^1].y < BattleManager.MapSize)
+        if (forest.Count > 0 && plain.Count > 0 && forest[^1].y < BattleManager.MapSize && plain[^1].y < BattleManager.MapSize)
             plain.Add(new(forest[^1].y, BattleManager.MapSize));
 
-        if (plain[^1].y < BattleManager.MapSize && forest[^1].y < BattleManager.MapSize)
+        if (forest.Count > 0 && plain.Count > 0 && plain[^1].y < BattleManager.MapSize && forest[^1].y < BattleManager.MapSize)
             forest.Add(new(plain[^1].y, BattleManager.MapSize));
 
         foreach (var item in plain)
@@ -411,13 +411,13 @@ public class AfforestManager : Singleton<AfforestManager>, Archives
             {
                 plain[i] = new(plain[i].x, BattleManager.Cfg.townVect - 16);
                 if (plain[i].y - plain[i].x < 3f)
-                    plain.RemoveAt(i);
+                    plain.RemoveAt(i--);
             }
             else if (plain[i].x > BattleManager.Cfg.townVect - 16 && plain[i].x < BattleManager.Cfg.townVect + 16)
             {
                 plain[i] = new(BattleManager.Cfg.townVect + 16, plain[i].y);
                 if (plain[i].y - plain[i].x < 3f)
-                    plain.RemoveAt(i);
+                    plain.RemoveAt(i--);
             }
         }
 

@@ -183,6 +183,7 @@ public class BattleManager : Singleton<BattleManager>, Archives
 
     public void Load(ArchivesData_SO data_SO)
     {
+        gameWeek = data_SO.gameWeek;
         day = data_SO.day;
         DayTroops = data_SO.troop;
         nightType = data_SO.nightType;
@@ -653,7 +654,7 @@ public class BattleManager : Singleton<BattleManager>, Archives
     /// <returns></returns>
     public static GameObject CreatBuilding(int buildId, float shiftX, float shiftZ, Transform root = null, bool record = true)
     {
-        return CreatBuilding(BuildCfg.Get(buildId).gameObject, shiftX, shiftZ, root, record = true);
+        return CreatBuilding(BuildCfg.Get(buildId).gameObject, shiftX, shiftZ, root, record);
     }
 
     /// <summary>
@@ -719,7 +720,7 @@ public class BattleManager : Singleton<BattleManager>, Archives
                     Debug.LogWarning("添加候选项" + allSpace[^1]);
                 }
             }
-            xStart = Mathf.Max(list[i].Pos.x, pos.x - range / 2);
+            xStart = Mathf.Max(list[i].Pos.x + list[i].width / 2, pos.x - range / 2);
         }
         if (pos.x + range / 2 - xStart > 1)
         {

@@ -47,11 +47,13 @@ public partial class BoxManager : Singleton<BoxManager>, Archives
             {
                 inSubmit = false;
                 submitTime = 0.6f;
-                GameRoot.CreateTimer(SubmitSuccess, 0.3f);
+                var build = targetBuild;
+                GameRoot.CreateTimer(() => SubmitSuccess(build), 0.3f);
             }
         }
         else
         {
+            submitTime = submitInterval;
             SubmitFailed();
         }
     }
@@ -66,10 +68,10 @@ public partial class BoxManager : Singleton<BoxManager>, Archives
         }
         submitItems.Clear();
     }
-    private void SubmitSuccess()
+    private void SubmitSuccess(BuildBase build)
     {
         AudioManaqer.Play("Success");
-        targetBuild?.Handle();
+        build?.Handle();
         for (int i = submitItems.Count - 1; i >= 0; i--)
             Destroy(submitItems[i]);
         submitItems.Clear();

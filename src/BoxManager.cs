@@ -113,6 +113,8 @@ public partial class BoxManager : Singleton<BoxManager>,Archives
                 DestroyImmediate(items[i]);
                 items.Remove(items[i]);
                 pyroxene--;
+                if (player != null)
+                    player.wealth = pyroxene;
                 i--;
                 count--;
             }

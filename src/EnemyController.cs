@@ -100,8 +100,10 @@ public class EnemyController : UnitController
         else if (wealth > 0)
         {
             wealth--;
-            Prop_Pyroxene.Creat(Pos + Vector3.up + Vector3.back, 1);
+            Prop_Pyroxene.Creat(Pos + Vector3.up + Vector3.back, 1, linkPar: this);
         }
+        else
+            hp = 0;
 
         if (hp <= 0 && wealth <= 0)
         {

@@ -34,9 +34,9 @@ public class EnemyState_Patrol : EnemyStateBase
         }
         else if (unit.targets.Count == 0 || Mathf.Abs(unit.Pos.x - bornX) > 12f)
         {
-            // Gives up with no targets or beyond 12 units from spawn. There is no return, so the
-            // movement below still runs this frame.
+            // Gives up with no targets or beyond 12 units from spawn.
             unit.State = UnitState.Surrender;
+            return;
         }
         Prop prop = BattleManager.Props.Find(item => item != null && Tool.LoginDis(unit, item.transform.position.x) < 3);
         if (prop)

@@ -55,7 +55,7 @@ public class ForestFarmBuild : BuildBase
             Singleton<BattleManager>.Instance.treeRoot).GetComponent<TreeBuild>());
         if (list.Count > 6)
         {
-            for (int i = 0; i < UnityEngine.Random.Range(0, 3); i++)
+            for (int i = 0, length = UnityEngine.Random.Range(0, 3); i < length; i++)
             {
                 var item = list.RandomTake();
                 item.Handle();

@@ -61,6 +61,7 @@ public class GuideController : Singleton<GuideController>
     {
         if (list.Count > 0)
         {
+            completTime -= Time.deltaTime;
             if (Tool.LoginDis(transform.position, nowGuide.point) > 1)
             {
                 var targetPoint = BattleManager.Player.Pos + (new Vector3(nowGuide.point, BattleManager.Player.Pos.y, BattleManager.Player.Pos.z) - BattleManager.Player.Pos).normalized * 5;

@@ -92,12 +92,12 @@ public class LoginMover
         {
             time += tick;
             transform.position = Vector3.MoveTowards(transform.position, position, speed * tick);
-            if (Dis <= 0.1f || (maximum > 0 && time > maximum))
-            {
-                transform.position = position;
-                isAction = false;
-                callback?.Invoke(transform);
-            }
+        }
+        if (Dis <= 0.1f || (maximum > 0 && time > maximum))
+        {
+            transform.position = position;
+            isAction = false;
+            callback?.Invoke(transform);
         }
     }
     float Dis => Vector3.Distance(transform.position, position);

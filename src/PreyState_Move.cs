@@ -34,7 +34,7 @@ public class PreyState_Move : EnemyStateBase
             {
                 reach = true;
                 unit.anim.Play("Rest");
-                GameRoot.CreateTimer(() => Enter(UnitState.Move), Random.Range(1f, 3f));
+                GameRoot.CreateTimer(() => { if (IsAction()) Enter(UnitState.Move); }, Random.Range(1f, 3f));
             }
         }
         else

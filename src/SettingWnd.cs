@@ -9,6 +9,7 @@ public class SettingWnd : WindowRoot<SettingWnd>
 
     public static ArchivesData_SO PlayData => ArchivesData_SO.playArchive;
     private Dictionary<string, float> changeList = new Dictionary<string, float>();
+    private System.Action discard;
 
     protected override void FirstInitWnd()
     {
@@ -17,6 +18,8 @@ public class SettingWnd : WindowRoot<SettingWnd>
 
             WndRootTool.SetActive(setting, false);
             WndRootTool.SetActive(menu);
+            discard?.Invoke();
+            changeList.Clear();
         });
         // 保存
         WndRootTool.SetCilck(setting.GetChild(0).GetChild(1), () => {
@@ -36,6 +39,8 @@ public class SettingWnd : WindowRoot<SettingWnd>
 
             WndRootTool.SetActive(setting, false);
             WndRootTool.SetActive(menu);
+            discard?.Invoke();
+            changeList.Clear();
         });
         // 设置
         WndRootTool.SetCilck(menu.GetChild(1).GetChild(0), () => {
@@ -78,6 +83,7 @@ public class SettingWnd : WindowRoot<SettingWnd>
             case BtnItemType.Dropdown:
                 var dropdown = item.GetComponent<Dropdown>();
                 dropdown.value = (int)PlayData[itemName];
+                discard += () => dropdown.value = (int)PlayData[itemName];
                 dropdown.onValueChanged.AddListener((value) => {
 
                     if (!changeList.ContainsKey(itemName))
@@ -91,6 +97,7 @@ public class SettingWnd : WindowRoot<SettingWnd>
             case BtnItemType.Toggle:
                 var toggle = item.GetComponent<Toggle>();
                 toggle.isOn = (PlayData[itemName] > 0);
+                discard += () => toggle.isOn = (PlayData[itemName] > 0);
                 toggle.onValueChanged.AddListener((value) => {
 
                     if (!changeList.ContainsKey(itemName))
@@ -105,6 +112,7 @@ public class SettingWnd : WindowRoot<SettingWnd>
             case BtnItemType.Slider:
                 var slider = item.GetComponent<Slider>();
                 slider.value = PlayData[itemName];
+                discard += () => slider.value = PlayData[itemName];
                 slider.onValueChanged.AddListener((value) => {
 
                     if (!changeList.ContainsKey(itemName))

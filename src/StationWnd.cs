@@ -28,6 +28,7 @@ public class StationWnd : WindowRoot<StationWnd>
             GameRoot.CreateTimer(build.Set, 1f);
             AudioManaqer.Play("Dot", -1, 1f, 0f, default(Vector3));
             WndState(false);
+            return;
         }
         if (InputManager.GetDown(InputState.Down))
         {

@@ -238,7 +238,7 @@ public class StudentController : UnitController
     public override void Hit(UnitController origin)
     {
         string str = "";
-        if(origin.weapon.repelRange != 0 && !attribute.HasFlag(UnitFlag.Heavy)) GameRoot.CreateMover(transform, Pos + Mathf.Sign(Pos.x - origin.Pos.x) * Vector3.right, origin.weapon.repelRange, 0.2f, null);
+        if(origin.weapon && origin.weapon.repelRange != 0 && !attribute.HasFlag(UnitFlag.Heavy)) GameRoot.CreateMover(transform, Pos + Mathf.Sign(Pos.x - origin.Pos.x) * Vector3.right, origin.weapon.repelRange, 0.2f, null);
 
         //拥有税金时
         if (wealth > 0)
@@ -257,6 +257,8 @@ public class StudentController : UnitController
                     distance = origin.weapon.damage;
                 if (hp >= distance)
                     hp -= distance;
+                else
+                    hp = 0;
             }
             else if (origin.attribute.HasFlag(UnitFlag.CausingDeath) && UnityEngine.Random.Range(0, 100) < 50)
                 State = UnitState.Dead;
@@ -284,6 +286,7 @@ public class StudentController : UnitController
                         if (!defaultProp)
                             str = "Effect/SE_Throw_02";
                         Worker = WorkType.Wander;
+                        BattleManager.Taxer = null;
                         break;
                     case WorkType.Warrior:
                         str = "Effect/SE_Throw_02";
@@ -299,7 +302,7 @@ public class StudentController : UnitController
                             if (student.worker == WorkType.Entourage && student.belongLeft == belongLeft)
                             {
                                 count++;
-                                student.worker = WorkType.Hunter;
+                                student.Worker = WorkType.Hunter;
                                 if (count >= 4)
                                     break;
                             }

@@ -66,7 +66,7 @@ public abstract class StudentStateBase : Unit_State_Base
         }
         if (!prop && unit.workerCfg.allowPyroxene)
         {
-            prop = BattleManager.Props.Find(item => (!item.tribute || unit.Worker == WorkType.Taxer) && (!item.cfg.equip && Tool.LoginDis(unit, item.transform.position.x) < 3 && item.cfg.workType == WorkType.None));
+            prop = list.Find(item => (!item.tribute || unit.Worker == WorkType.Taxer) && (!item.cfg.equip && Tool.LoginDis(unit, item.transform.position.x) < 3 && item.cfg.workType == WorkType.None));
         }
         return prop;
     }

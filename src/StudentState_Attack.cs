@@ -15,7 +15,7 @@ public class StudentState_Attack : StudentStateBase
     {
         if (unit.AttackCool > 0)
         {
-            unit.State = this.oldId;
+            unit.State = oldId;
             return;
         }
         // Cooldown varies by ±15%, so attackSpeed 2 gives 1.7 to 2.3 seconds.

@@ -20,7 +20,7 @@ public class StudentState_Move : StudentStateBase
             switch (unit.Worker)
             {
                 case WorkType.Wander:
-                    targetX = startX + Random.Range(-1, 1);
+                    targetX = startX + Random.Range(-1f, 1f);
                     break;
                 case WorkType.Warrior:
                     // A flag in battle sends the unit to Work. break only leaves the switch, so
@@ -55,7 +55,7 @@ public class StudentState_Move : StudentStateBase
                     }
                     break;
                 default:
-                    targetX = BattleManager.Cfg.townVect + Random.Range(-1, 1) * unit.workerCfg.walkRange;
+                    targetX = BattleManager.Cfg.townVect + Random.Range(-1f, 1f) * unit.workerCfg.walkRange;
                     break;
             }
         }

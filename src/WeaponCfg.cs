@@ -63,6 +63,10 @@ public class WeaponCfg : ScriptableObject
         this.attackSpeed = cfg.attackSpeed;
         this.resPath = cfg.resPath;
         this.damage = cfg.damage;
+        this.buildDamage = cfg.buildDamage;
+        this.repelRange = cfg.repelRange;
+        this.emitSound = cfg.emitSound;
+        this.hitSound = cfg.hitSound;
         this.bulletSpeed = cfg.bulletSpeed;
         this.bulletSize = cfg.bulletSize;
         this.bulletOffset = cfg.bulletOffset;

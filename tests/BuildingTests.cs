@@ -35,7 +35,7 @@ public class BuildingTests
     [Fact]
     public void TheAlterRisesALevelPerPaymentSpeedsThePlayerLosesALevelAtDawnAndEndsTheGameAtLevelFive()
     {
-        // school level 1 opens the alter (x 129.57): 6 coins for level 1, then 6 + 3 a level
+        // school level 1 opens the alter (x 129.77): 6 coins for level 1, then 6 + 3 a level
         string output = Run.Game(ToLevel1 + "; down A; wait 4.85; up A; wait 0.5; dump MapRoot/Build/Alter(Clone); down S; wait 3; up S; wait 1; dump MapRoot/Build/Alter(Clone)"
             + "; down S; wait 4.5; up S; wait 1; dump MapRoot/Build/Alter(Clone); dump MapRoot/Student/Player(Clone)0; down D; wait 1; up D"
             + "; dump MapRoot/Student/Player(Clone)0; down A; wait 1; up A; wait 205; dump MapRoot/Build/Alter(Clone); dump MapRoot/Student/Player(Clone)0"
@@ -68,8 +68,8 @@ public class BuildingTests
         // pay the right flag (x 162) while the warrior walks to it: the band marches on the outpost at x 213.9;
         // the player walks on to the outpost at x 70.2 and stays within reach
         string output = Run.Game("wait 1; click GameRoot/Canvas/FrontWnd/Continue; wait 1; down A; wait 6.75; up A; wait 0.5; down S; wait 2; up S"
-            + "; down A; wait 22.3; up A; wait 6.5; dump MapRoot/Enemy; wait 12; dump MapRoot/Enemy; wait 6; dump MapRoot/Enemy; wait 6; dump MapRoot/Enemy"
-            + "; dump MapRoot/Build; wait 8; dump MapRoot/Student/Player(Clone)0", 2, save);
+            + "; down A; wait 22.3; up A; wait 6.5; dump MapRoot/Enemy; wait 7.5; dump MapRoot/Enemy; wait 10.5; dump MapRoot/Enemy; dump MapRoot/Student/Player(Clone)0"
+            + string.Concat(Enumerable.Repeat("; wait 0.5; dump MapRoot/Enemy", 16)) + "; dump MapRoot/Build", 2, save);
         var enemy = Run.Outputs(output, "dump MapRoot/Enemy");
         Assert.Empty(Xs(enemy[0], "Patrol"));
         // the band's first hit calls two to four defenders out of the outpost
@@ -81,8 +81,8 @@ public class BuildingTests
         Assert.Equal(2, Regex.Matches(output.Substring(0, output.LastIndexOf("> dump")), "敌人值").Count);
         // the outpost at x 70.2 sends no patrol at the player standing by it (x 72.22) until 60 s (dayTime) from its load
         Assert.Equal(0, Near(enemy[2], "Patrol", 70.2f));
-        Assert.Equal(1, Near(enemy[3], "Patrol", 70.2f));
         Assert.Equal(72.22f, X(Run.After(output, "dump MapRoot/Student")), 1);
+        Assert.Contains(enemy.Skip(3), d => Near(d, "Patrol", 70.2f) == 1);
     }
 
     [Fact]
@@ -157,7 +157,7 @@ public class BuildingTests
     [Fact]
     public void TheStationSetsATrackEngineersLayItsRailsAndTheTrainCarriesThePlayerBetweenItsEnds()
     {
-        // seed 1, school level 2 opens the station (x 133.54): paying it puts the player on it and opens the track window
+        // seed 1, school level 2 opens the station (x 134.39): paying it puts the player on it and opens the track window
         string output = Run.Game(ToLevel2 + "; down A; wait 4.15; up A; wait 0.5; down S; wait 2; up S; wait 1; dump GameRoot/Canvas/StationWnd"
             + "; dump MapRoot/Student/Player(Clone)0; down D; wait 4; up D; dump GameRoot/Canvas/StationWnd; dump Main Camera; tap S; wait 8; dump MapRoot/Build"
             + "; dump Main Camera; down S; wait 1.2; up S; wait 0.5; down S; wait 1.2; up S; wait 0.5; down S; wait 1.2; up S; down A; wait 1; up A; wait 4"
@@ -169,20 +169,20 @@ public class BuildingTests
         Assert.Contains("Distance x=0 \"000\" color=RGBA(1.000, 0.000, 0.000, 1.000)", wnd[0]);
         // Right moves the track's end 5 units a second, shown in tenths, green past 15 units; the camera follows it
         Assert.Contains("Distance x=0 \"200\" color=RGBA(0.000, 1.000, 0.000, 1.000)", wnd[1]);
-        Assert.Contains("Main Camera x=153.54", Run.Outputs(output, "dump Main Camera")[0]);
+        Assert.Contains("Main Camera x=154.39", Run.Outputs(output, "dump Main Camera")[0]);
         // Down: 20 units make 7 rails; the first 5 come by themselves, the camera goes back to the player
-        Assert.Equal(5, Xs(build[0], "Rail").Count(x => x == 135.54f));
-        Assert.Contains("Main Camera x=133.54", Run.Outputs(output, "dump Main Camera")[1]);
+        Assert.Equal(5, Xs(build[0], "Rail").Count(x => x == 136.39f));
+        Assert.Contains("Main Camera x=134.39", Run.Outputs(output, "dump Main Camera")[1]);
         // two coins a rail for the other 2, two more lay the 7 along the track, each marked for the engineers
-        Assert.Equal(Enumerable.Range(0, 7).Select(i => (134.54m + 3 * i).ToString(CultureInfo.InvariantCulture)),
+        Assert.Equal(Enumerable.Range(0, 7).Select(i => (135.39m + 3 * i).ToString(CultureInfo.InvariantCulture)),
             Regex.Matches(build[1], @"Rail\(Clone\) x=([\d.]+)").Select(m => m.Groups[1].Value));
         Assert.Equal(7, Regex.Matches(build[1], @"Rail\(Clone\) x=[\d.]+\n\s+Marker").Count);
         Assert.DoesNotContain("Train", build[1]);
         // all built: the train stands at the station and takes the player to the far end and back
         Assert.DoesNotContain("Marker", build[2].Substring(build[2].IndexOf("Rail(Clone)")));
-        Assert.Contains("Train(Clone) x=133.54", build[2]);
+        Assert.Contains("Train(Clone) x=134.39", build[2]);
         Assert.Matches(@"Train\(Clone\) x=1[34]\d\.\d+\n\s+Player\(Clone\)0", Run.After(output, "dump MapRoot/Build/Train(Clone)"));
-        Assert.Equal(new[] { 133.54f, 153.54f, 133.54f }, player);
+        Assert.Equal(new[] { 134.39f, 154.39f, 134.39f }, player);
     }
 
 }

@@ -58,6 +58,8 @@ public class MenuTests
         Assert.Contains("playing=Signal of Abydos@Music:0.8", music[1]);
         Assert.DoesNotContain("Signal of Abydos", music[2]);
         Assert.Contains("playing=Water Drop@Music:0.5", music[2]);
+        // Play at once, while the menu music still fades in: the idle source's fade-out does not stop the battle's music
+        Assert.Contains("playing=Water Drop@Music", Run.After(Run.Game(Run.Play + "; wait 1; dump GameRoot/AudioManaqer"), "dump"));
     }
 
     [Fact]

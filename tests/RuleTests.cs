@@ -94,6 +94,9 @@ public class RuleTests
         Assert.Equal((new Vector3(3, 0, 0), new Vector3(100, 0, 0), 1, 1), (free.position, capped.position, freeEnds, cappedEnds));
         GameRoot.CreateMover(free, new Vector3(5, 5, 0), 0);
         Assert.Equal(new Vector3(5, 5, 0), free.position);
+        GameRoot.CreateMover(free, new Vector3(5.05f, 5, 0), 6, callback: t => freeEnds++);
+        Wait(0.1f);
+        Assert.Equal((new Vector3(5.05f, 5, 0), 2), (free.position, freeEnds));
     }
 
     [Fact]

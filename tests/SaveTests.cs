@@ -23,13 +23,14 @@ public class SaveTests
     }
 
     [Fact]
-    public void ContinueBringsBackTheSavedAlterLevelAndANewGameStartsItsAlterAtLevelZero()
+    public void ContinueBringsBackTheSavedAlterLevelAndWeekAndANewGameStartsItsAlterAtLevelZero()
     {
-        string save = BuildingTests.Edit(Run.RichSave(), d => d["alterLevel"] = 3);
+        string save = BuildingTests.Edit(Run.RichSave(), d => { d["alterLevel"] = 3; d["gameWeek"] = 2; });
         string file = Path.Combine(save, "ArchivesData_SO.json");
-        // level 3 comes back; the load's dawn takes one away
-        string output = Run.Game("wait 1; click GameRoot/Canvas/FrontWnd/Continue; wait 3; dump MapRoot/Build/Alter(Clone)", 1, save);
+        // level 3 comes back; the load's dawn takes one away; the next dawn saves the loaded week again
+        string output = Run.Game("wait 1; click GameRoot/Canvas/FrontWnd/Continue; wait 3; dump MapRoot/Build/Alter(Clone); wait 245", 1, save);
         Assert.Equal(2, Regex.Matches(Run.After(output, "dump"), @"Part\d").Count);
+        Assert.Matches("\"gameWeek\": 2,\\s+\"day\": 3", File.ReadAllText(file));
         Run.Game(Run.Play + "; wait 245", 1, save);
         Assert.Contains("\"alterLevel\": 0", File.ReadAllText(file));
     }

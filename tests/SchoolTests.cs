@@ -39,10 +39,10 @@ public class SchoolTests
         Assert.Contains("WarriorPost(Clone) x=152.5", b[6]);
         foreach (var s in new[] { "School_5(Clone) x=150", "Workshop(Clone) x=149", "WarriorPost(Clone) x=145.8", "WarriorPost(Clone) x=154.2" })
             Assert.Contains(s, b[7]);
-        // one lamp beside each school level and one beside the horn (x 124.86): not one more for the saved horn lamp
+        // one lamp beside each school level and one beside the horn (x 125.16): not one more for the saved horn lamp
         var lamps = Xs(b[7] + Run.After(output, "dump MapRoot/BackGround"), "StreetLamp(Clone)");
         Assert.Equal(5, lamps.Count(x => Math.Abs(x - 150) is >= 4 and <= 5));
-        Assert.Equal(1, lamps.Count(x => Math.Abs(x - 124.86) is >= 1.5 and <= 2.5));
+        Assert.Equal(1, lamps.Count(x => Math.Abs(x - 125.16) is >= 1.5 and <= 2.5));
         Assert.Equal(6, lamps.Length);
     }
 
@@ -81,7 +81,7 @@ public class SchoolTests
     [Fact]
     public void TheHornCostsTwoCoinsAWandererAndGivesTheBranchSchoolsStudentsACoinOnACameraTour()
     {
-        // new game: level 1 (the horn needs it), then back to the horn at x 124.86; the branch schools (x 67.9, 107.7, 207.8) have a student each
+        // new game: level 1 (the horn needs it), then back to the horn at x 125.16; the branch schools (x 67.9, 107.7, 207.8) have a student each
         string output = Run.Game(Run.Play + "; down D; wait 11.95; up D; wait 0.5; down S; wait 1.6; up S; wait 0.5; down A; wait 6.285; up A; wait 0.5"
             + "; dump BoxManager/MeetFrame; down S; wait 3; up S; wait 2.5; dump Main Camera; wait 3; dump Main Camera; wait 3; dump Main Camera; wait 3; dump Main Camera; dump MapRoot/Student");
         Assert.Contains("更新费用6", output);

@@ -31,7 +31,7 @@ public class WorkTests
     [Fact]
     public void HuntersShootPreyFromTheNests()
     {
-        string output = Run.Game(Shops + "; wait 250; dump MapRoot/Enemy; wait 40; dump MapRoot/Enemy");
+        string output = Run.Game(Shops + "; wait 200; dump MapRoot/Enemy; wait 100; dump MapRoot/Enemy");
         var dumps = Regex.Split(output, "> dump MapRoot/Enemy").Skip(1).Select(d => Regex.Matches(d, @"Prey\(Clone\)\d+").Select(m => m.Value).ToList()).ToList();
         Assert.NotEmpty(dumps[0].Except(dumps[1]));
     }

@@ -64,6 +64,7 @@ namespace UnityEngine
         public Material[] sharedMaterials = new Material[0];
 
         public Material[] materials => (Material[])sharedMaterials.Clone();
+        public Material material { set { if (sharedMaterials.Length == 0) sharedMaterials = new Material[1]; sharedMaterials[0] = value; } }
         public void GetPropertyBlock(MaterialPropertyBlock properties) { }
         public void SetPropertyBlock(MaterialPropertyBlock properties) { }
     }
