@@ -74,7 +74,7 @@ public class AfforestManager : Singleton<AfforestManager>, Archives
         public float Value => left + middle + right;
         public bool Complete()
         {
-            bool up = (int)nowtype >= (int)targetType;
+            bool up = nowtype >= targetType;
             if (nowtype != targetType)
             {
                 AfforestType ntype = (nowtype < targetType) ? nowtype + 1 : nowtype - 1;
@@ -445,17 +445,17 @@ public class AfforestManager : Singleton<AfforestManager>, Archives
     public void Set(bool isImprove, float posX, Color value, AfforestType targetType, bool isSource = true) => Set(isImprove, WS2AFS(posX), value, targetType, isSource);
     public void Set(bool isImprove, int index, Color value, AfforestType maxType, bool isSource)
     {
-        if ((int)afforestList[index].Type >= (int)afforestList[index].TargetType == isImprove)
+        if (afforestList[index].Type >= afforestList[index].TargetType == isImprove)
         {
             if (afforestList[index].Type == afforestList[index].TargetType && afforestList[index].Type == maxType)
             {
                 return;
             }
-            if (isImprove && (int)afforestList[index].TargetType >= (int)maxType)
+            if (isImprove && afforestList[index].TargetType >= maxType)
             {
                 return; //强制改良功能
             }
-            if (!isImprove && (int)afforestList[index].TargetType <= (int)maxType)
+            if (!isImprove && afforestList[index].TargetType <= maxType)
             {
                 return; //强制灾难功能
             }

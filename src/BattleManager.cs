@@ -303,10 +303,10 @@ public class BattleManager : Singleton<BattleManager>, Archives
 
             // 引导
             List<GuideController.GuideInfo> guideInfos = new List<GuideController.GuideInfo>();
-            guideInfos.Add(new GuideController.GuideInfo(Cfg.townVect + 3, new int[] { 0, 1, 2 }, null, new int[] { 3 }, new string[] { "点按扔出货币\n雇佣学生" }, () => !!Students.Find(item => item.Worker == WorkType.None), null));
+            guideInfos.Add(new GuideController.GuideInfo(Cfg.townVect + 3, new int[] { 0, 1, 2 }, null, new int[] { 3 }, new string[] { "点按扔出货币\n雇佣学生" }, () => Students.Find(item => item.Worker == WorkType.None), null));
             guideInfos.Add(new GuideController.GuideInfo(Cfg.townVect + 0, new int[] { 0, 1 }, null, new int[] { 4 }, new string[] { "长按进行交互\n升级主校区可以解锁新内容" }, () => Level > 0, null));
-            guideInfos.Add(new GuideController.GuideInfo(Cfg.townVect - 7, new int[] { 0, 1 }, null, new int[] { 4 }, new string[] { "长按进行交互\n工人可以建造/维修建筑" }, () => !!Props.Find(item => item.cfg.ID == 3), null));
-            guideInfos.Add(new GuideController.GuideInfo(Cfg.townVect + 7, new int[] { 0, 1 }, null, new int[] { 4 }, new string[] { "长按进行交互\n猎人可以狩猎并保卫学校" }, () => !!Props.Find(item => item.cfg.ID == 2), null));
+            guideInfos.Add(new GuideController.GuideInfo(Cfg.townVect - 7, new int[] { 0, 1 }, null, new int[] { 4 }, new string[] { "长按进行交互\n工人可以建造/维修建筑" }, () => Props.Find(item => item.cfg.ID == 3), null));
+            guideInfos.Add(new GuideController.GuideInfo(Cfg.townVect + 7, new int[] { 0, 1 }, null, new int[] { 4 }, new string[] { "长按进行交互\n猎人可以狩猎并保卫学校" }, () => Props.Find(item => item.cfg.ID == 2), null));
             GuideController.SetGuide(guideInfos);
         }
 
@@ -415,7 +415,7 @@ public class BattleManager : Singleton<BattleManager>, Archives
                 break;
         }
         float progress = (time % dayTime) / (dayTime ); // 0~1 通过color1的比例
-        (light as Light).color = color1 * (1 - progress) + color2 * progress;
+        light.color = color1 * (1 - progress) + color2 * progress;
         light.transform.localEulerAngles = new Vector3(45, -225 + Mathf.Abs(dayTime * 2 - time) * (90f / (dayTime * 2)), 0);
         float progress1 = Time.deltaTime * 4;
         float colorScale = 1 - 0.5f * Mathf.Abs(time - dayTime) / dayTime;

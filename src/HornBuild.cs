@@ -38,8 +38,7 @@ public class HornBuild : BuildBase
                 point.position = school.Pos;
                 foreach (var item in school.list)
                 {
-                    int temp = count;
-                    count = temp + 1;
+                    count++;
                     item.PickUp(PropCfg.Get(0), true);
                 }
             }, 0.9f + 3 * i, 1);
