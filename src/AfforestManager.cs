@@ -427,11 +427,11 @@ public class AfforestManager : Singleton<AfforestManager>, Archives
             {
                 float posX = AFS2WS(i), pro;
 
-                if (Get(i, out pro) == AfforestType.Desert && pro == 0 && nest && BattleManager.Builds.Find(item => item is NestBuild && Tool.LoginDis(posX, item.Pos) < 10) == null)
+                if (Get(i, out pro) == AfforestType.Desert && pro == 0 && nest && BattleManager.Builds.Find(item => item is NestBuild && Tool.LogicDis(posX, item.Pos) < 10) == null)
                 {
                     BattleManager.CreatBuilding(nest.gameObject, posX + UnityEngine.Random.Range(-2f, 2f), 0, Singleton<BattleManager>.Instance.buildRoot, false);
                 }
-                if (Get(i, out pro) == AfforestType.Desert && Get(i - 1) == AfforestType.Desert && Get(i + 1) == AfforestType.Desert && pro == 0 && forestFarm && !BattleManager.Builds.Find(item => (item is SchoolBuild && Tool.LoginDis(posX, item.Pos) < 8) || (item is ForestFarmBuild && Tool.LoginDis(posX, item.Pos) < 12.5f)) && BattleManager.IsSafetyZone(posX))
+                if (Get(i, out pro) == AfforestType.Desert && Get(i - 1) == AfforestType.Desert && Get(i + 1) == AfforestType.Desert && pro == 0 && forestFarm && !BattleManager.Builds.Find(item => (item is SchoolBuild && Tool.LogicDis(posX, item.Pos) < 8) || (item is ForestFarmBuild && Tool.LogicDis(posX, item.Pos) < 12.5f)) && BattleManager.IsSafetyZone(posX))
                 {
                     float rand = BattleManager.FindSpaceF(new(posX, 0, 0), 5, 8);
                     if (rand != 0)

@@ -884,7 +884,7 @@ public class BattleManager : Singleton<BattleManager>, Archives
             if (SetDeploymentBuild(true) && enemyWave[0].Count > 0)
             {
                 Debug.LogWarning("满足左出兵点");
-                float shift = Tool.LoginDis(barrackLeft, BuildBase.Flags[0].Pos) / 2;
+                float shift = Tool.LogicDis(barrackLeft, BuildBase.Flags[0].Pos) / 2;
                 GameRoot.CreateTimer(() => {
                     CreateEnemy(true);
                     AudioManaqer.PlayRes("Effect/UI_Alarm", true, -1, 0.5f, 2, BuildBase.Flags[0].Pos);
@@ -893,7 +893,7 @@ public class BattleManager : Singleton<BattleManager>, Archives
             if (SetDeploymentBuild(false) && enemyWave[1].Count > 0)
             {
                 Debug.LogWarning("满足右出兵点");
-                float shift = Tool.LoginDis(barrackRight, BuildBase.Flags[1].Pos) / 2;
+                float shift = Tool.LogicDis(barrackRight, BuildBase.Flags[1].Pos) / 2;
                 GameRoot.CreateTimer(() =>
                 {
                     CreateEnemy(false);

@@ -126,7 +126,7 @@ public partial class BoxManager : Singleton<BoxManager>,Archives
         {
             foreach (var item in BattleManager.Builds)
             {
-                if (item && item.gameObject.activeSelf && Tool.LoginDis(BattleManager.Player.Pos, item.transform.position) < 1.5f && item.CanOperate())
+                if (item && item.gameObject.activeSelf && Tool.LogicDis(BattleManager.Player.Pos, item.transform.position) < 1.5f && item.CanOperate())
                 {
                     targetBuild = item;
                     MeetFrame();
@@ -136,7 +136,7 @@ public partial class BoxManager : Singleton<BoxManager>,Archives
         }
         else
         {
-            if (Tool.LoginDis(BattleManager.Player.Pos, targetBuild.transform.position) > 1.5f)
+            if (Tool.LogicDis(BattleManager.Player.Pos, targetBuild.transform.position) > 1.5f)
             {
                 targetBuild = null;
                 WndRootTool.SetActive(meetFrameRoot, false);

@@ -301,7 +301,7 @@ public class BuildBase : BaseMono
 
         bool belongLeft = Tool.IsLeft(Pos.x);
         var list = BattleManager.Students.FindAll(item => item.Worker == WorkType.Engineer && !item.workerBuild)
-            .OrderBy(item => Tool.LoginDis(item, this));
+            .OrderBy(item => Tool.LogicDis(item, this));
         var worker = list.FirstOrDefault(unit => unit.belongLeft == belongLeft);
         if (worker)
         {
@@ -310,7 +310,7 @@ public class BuildBase : BaseMono
         }
         else
         {
-            worker =  list.FirstOrDefault(unit => unit.belongLeft != belongLeft && Tool.LoginDis(unit, this) < 30);
+            worker =  list.FirstOrDefault(unit => unit.belongLeft != belongLeft && Tool.LogicDis(unit, this) < 30);
             if (worker)
             {
                 this.worker.Add(worker);

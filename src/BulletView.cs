@@ -94,7 +94,7 @@ public class BulletView : MonoBehaviour
             .Concat<BaseMono>(BattleManager.Builds.Where(item => item.belong != 0 && item.belong != origin.belong && item.Hp > 0
                 && (item == origin.targetBuild || weapon.canBlock && item.Cfg.HasFlag(BuildFlag.Obstacle))))
             .Where(item => Tool.CollisionDis(center, item) < range)
-            .OrderBy(item => Tool.LoginDis(item, transform.position)).ToList();
+            .OrderBy(item => Tool.LogicDis(item, transform.position)).ToList();
     }
 
     private void Hit(BaseMono target)

@@ -35,7 +35,7 @@ public class EnemyController : UnitController
                     && stu.Worker != WorkType.Wander)
                     targets.Add(stu);
             //本回合搜寻敌方建筑的目标不应该受到建筑员工的影响
-            targetBuild = BattleManager.Builds.Find((build) => build is WallBuild && build.belong == 1 && Tool.LoginDis(build, this) < weapon.lockRange + 5);
+            targetBuild = BattleManager.Builds.Find((build) => build is WallBuild && build.belong == 1 && Tool.LogicDis(build, this) < weapon.lockRange + 5);
             if (BattleManager.Player.State != UnitState.Surrender && Tool.CollisionDis(this, BattleManager.Player) < weapon.lockRange)
                 targets.Add(BattleManager.Player);
 
@@ -77,7 +77,7 @@ public class EnemyController : UnitController
                 blocked.Hit(this);
             else
             {
-                var tr = targets.OrderBy((stu) => Tool.LoginDis(this, stu)).FirstOrDefault();
+                var tr = targets.OrderBy((stu) => Tool.LogicDis(this, stu)).FirstOrDefault();
                 if (tr && Tool.CollisionDis(this, tr) < weapon.damageRange)
                     tr.Hit(this);
             }

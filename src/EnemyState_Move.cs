@@ -30,7 +30,7 @@ public class EnemyState_Move : EnemyStateBase
             return;
         }
         // A prop within 3 units draws the enemy before any target does.
-        Prop prop = BattleManager.Props.Find(item => item != null && Tool.LoginDis(unit, item.transform.position.x) < 3);
+        Prop prop = BattleManager.Props.Find(item => item != null && Tool.LogicDis(unit, item.transform.position.x) < 3);
         if (prop)
         {
             unit.Move(prop.transform.position.x, 0.9f);

@@ -38,7 +38,7 @@ public class EnemyState_Patrol : EnemyStateBase
             unit.State = UnitState.Surrender;
             return;
         }
-        Prop prop = BattleManager.Props.Find(item => item != null && Tool.LoginDis(unit, item.transform.position.x) < 3);
+        Prop prop = BattleManager.Props.Find(item => item != null && Tool.LogicDis(unit, item.transform.position.x) < 3);
         if (prop)
         {
             unit.Move(prop.transform.position.x, 0.9f);

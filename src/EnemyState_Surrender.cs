@@ -24,7 +24,7 @@ public class EnemyState_Surrender : EnemyStateBase
         // Walks back toward where this state was built.
         unit.Move(bornPos, 1.5f);
         // Ends within 1.5 units of a barrack belonging to side 2.
-        BarrackBuild barrack = (BarrackBuild)BattleManager.Builds.Find(item => item is BarrackBuild && item.belong == 2 && Tool.LoginDis(unit, item) < 1.5f);
+        BarrackBuild barrack = (BarrackBuild)BattleManager.Builds.Find(item => item is BarrackBuild && item.belong == 2 && Tool.LogicDis(unit, item) < 1.5f);
         if (barrack)
         {
             unit.anim.Play("Surrender");

@@ -62,13 +62,13 @@ public class GuideController : Singleton<GuideController>
         if (list.Count > 0)
         {
             completTime -= Time.deltaTime;
-            if (Tool.LoginDis(transform.position, nowGuide.point) > 1)
+            if (Tool.LogicDis(transform.position, nowGuide.point) > 1)
             {
                 var targetPoint = BattleManager.Player.Pos + (new Vector3(nowGuide.point, BattleManager.Player.Pos.y, BattleManager.Player.Pos.z) - BattleManager.Player.Pos).normalized * 5;
                 transform.position = Vector3.Lerp(transform.position, targetPoint, completTime > 0 ? .4f * speed * Time.deltaTime : speed * Time.deltaTime);
                 transform.localEulerAngles = new Vector3(0,Mathf.Sign(transform.position.x - nowGuide.point) * 135, 0);
             }
-            else if (Tool.LoginDis(BattleManager.Player.Pos, nowGuide.point) < 2 && !reach)
+            else if (Tool.LogicDis(BattleManager.Player.Pos, nowGuide.point) < 2 && !reach)
             {
                 reach = true;
                 GuideWnd.SetVis(nowGuide.reachVis, nowGuide.reachText);

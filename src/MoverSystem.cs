@@ -5,12 +5,12 @@ using UnityEngine;
 public class MoverSystem
 {
     float tick, lastTime;
-    private List<LoginMover> list;
+    private List<LogicMover> list;
     public MoverSystem()
     {
         tick = Time.deltaTime;
         lastTime = Time.time;
-        list = new List<LoginMover>();
+        list = new List<LogicMover>();
     }
     public void Update()
     {
@@ -45,8 +45,8 @@ public class MoverSystem
             transform.position = position;
             return;
         }
-        LoginMover loginMover = new LoginMover(transform, position, speed, maximum, callback);
-        list.Add(loginMover);
+        LogicMover logicMover = new LogicMover(transform, position, speed, maximum, callback);
+        list.Add(logicMover);
     }
     public void RemoveMover(Transform transform)
     {
@@ -60,7 +60,7 @@ public class MoverSystem
     }
 }
 //数字移动机器
-public class LoginMover
+public class LogicMover
 {
     float speed;
     Vector3 position;
@@ -72,7 +72,7 @@ public class LoginMover
     /// <summary>
     /// 数字移动机
     /// </summary>
-    public LoginMover(Transform transform, Vector3 position, float speed,float maximum, Action<Transform> callback)
+    public LogicMover(Transform transform, Vector3 position, float speed,float maximum, Action<Transform> callback)
     {
         this.transform = transform;
         this.position = position;

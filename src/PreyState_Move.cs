@@ -26,7 +26,7 @@ public class PreyState_Move : EnemyStateBase
 
     public override void In()
     {
-        if (Tool.LoginDis(targetX, unit) < 0.1f)
+        if (Tool.LogicDis(targetX, unit) < 0.1f)
         {
             // reach prevents a new timer every frame. The timer calls Enter after 1–3 s to pick
             // the next target.

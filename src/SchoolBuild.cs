@@ -35,7 +35,7 @@ public class SchoolBuild : NestBuild
                             BattleManager.CreatBuilding(ResManager.LoadRes<GameObject>("Prefab/Build/Shop/Shop_" + type), Pos.x + (Tool.IsLeft(Pos.x) ? 3 : -3), 0, Singleton<BattleManager>.Instance.buildRoot);
                         });
                         //如果缺少墙则创建墙
-                        if (!BattleManager.Builds.Find((item) => item is WallBuild && Tool.LoginDis(item, Pos.x + (Tool.IsLeft(Pos.x) ? -5 : 5)) < 2))
+                        if (!BattleManager.Builds.Find((item) => item is WallBuild && Tool.LogicDis(item, Pos.x + (Tool.IsLeft(Pos.x) ? -5 : 5)) < 2))
                         {
                             GameObject wallPath = Tool.RandomTake(ResManager.LoadObjects<GameObject>("Prefab/Build/Wall_Base"));
                             GameObject wall = BattleManager.CreatBuilding(wallPath, BattleManager.FindSpaceF(Pos + Vector3.right * (Tool.IsLeft(Pos.x) ? -5f : 5f), 3f, 1, true, false), 0, Singleton<BattleManager>.Instance.buildRoot, false);
@@ -86,7 +86,7 @@ public class SchoolBuild : NestBuild
                         Singleton<AfforestManager>.Instance.Set(true, Pos.x - 10f, new Color(0, 0, 0), AfforestType.Desert, false);
                         var list = BattleManager.Builds.FindAll((build) => 
                         {
-                            return Tool.LoginDis(Pos, build) < 14 && build is WallBuild && build.Cfg.level == 0;
+                            return Tool.LogicDis(Pos, build) < 14 && build is WallBuild && build.Cfg.level == 0;
                         });
                         foreach (var item in list)
                         {
@@ -103,7 +103,7 @@ public class SchoolBuild : NestBuild
                         Vector2 create = (left.y - left.x - (right.y - right.x) > 0) ? left : right;
                         BattleManager.CreatBuilding(16, UnityEngine.Random.Range(create.x, create.y), 0, null);
                         var list = BattleManager.Builds.FindAll((build) => {
-                            return Tool.LoginDis(Pos, build) < 14 && build is TowerBuild && build.Cfg.level == 0; });
+                            return Tool.LogicDis(Pos, build) < 14 && build is TowerBuild && build.Cfg.level == 0; });
                         foreach (var item in list)
                         {
                             item.ClearComplete();
@@ -119,7 +119,7 @@ public class SchoolBuild : NestBuild
                         Singleton<AfforestManager>.Instance.Set(true, Pos.x - 10f, new Color(0, 0, 0.01f), AfforestType.Grass);
                         var list = BattleManager.Builds.FindAll((build) => 
                         { 
-                            return Tool.LoginDis(Pos, build) < 14 && (build is WallBuild || build is TowerBuild) && build.Cfg.level == 1;
+                            return Tool.LogicDis(Pos, build) < 14 && (build is WallBuild || build is TowerBuild) && build.Cfg.level == 1;
                         });
                         foreach (var item in list)
                         {
@@ -132,7 +132,7 @@ public class SchoolBuild : NestBuild
                     {
                         var left = BattleManager.Builds.FindAll((build) => 
                         {
-                            return Tool.LoginDis(Pos, build) < 14 && build is WallBuild && build.Cfg.level == 2;
+                            return Tool.LogicDis(Pos, build) < 14 && build is WallBuild && build.Cfg.level == 2;
                         });
                         foreach (var item in left)
                         {
@@ -149,7 +149,7 @@ public class SchoolBuild : NestBuild
                         BattleManager.CreatBuilding(15, 0, 0, null).transform.position = Pos + new Vector3(4.2f, 0.186f, -0.2f);
                         var left = BattleManager.Builds.FindAll((build) =>
                         {
-                            return Tool.LoginDis(Pos, build) < 14 && build is WallBuild && build.Cfg.level == 3;
+                            return Tool.LogicDis(Pos, build) < 14 && build is WallBuild && build.Cfg.level == 3;
                         });
                         foreach (var item in left)
                         {

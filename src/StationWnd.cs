@@ -40,7 +40,7 @@ public class StationWnd : WindowRoot<StationWnd>
         if (InputManager.Get(InputState.Left) || InputManager.Get(InputState.Right))
         {
             build.markRoot.position += (InputManager.Get(InputState.Left) ? -1 : 1) * Vector3.right * Time.deltaTime * 5;
-            int dis = Mathf.RoundToInt(10 * Tool.LoginDis(build,build.markRoot.position));
+            int dis = Mathf.RoundToInt(10 * Tool.LogicDis(build,build.markRoot.position));
             textDis.text = (dis < 100 ? (dis < 10 ? "00" : "0") : "") + dis;
             textDis.color = dis > 150 ? Color.green : Color.red;
         }

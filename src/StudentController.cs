@@ -224,7 +224,7 @@ public class StudentController : UnitController
 
         //额外为其他学生收取税的工作
         if (wealth > 0)
-            if (BattleManager.Students.Find(stu => Tool.LoginDis(this, stu) < 1 && stu.worker == WorkType.Wander))
+            if (BattleManager.Students.Find(stu => Tool.LogicDis(this, stu) < 1 && stu.worker == WorkType.Wander))
             {
                 Prop_Pyroxene.Creat(Pos + Vector3.up, 1, true, linkPar: this);
                 wealth--;

@@ -57,16 +57,16 @@ public abstract class StudentStateBase : Unit_State_Base
         var list = BattleManager.Props.FindAll(item => item != null && item.owner != unit && item.cfg.allowStudent && !item.alreadyPicked);
         if (unit.workerCfg.allowProp)
         { 
-            prop = list.Find(item => Tool.LoginDis(unit, item.transform.position.x) < 10 && !item.cfg.equip && item.cfg.workType != WorkType.None && item.cfg.workType != unit.Worker);
+            prop = list.Find(item => Tool.LogicDis(unit, item.transform.position.x) < 10 && !item.cfg.equip && item.cfg.workType != WorkType.None && item.cfg.workType != unit.Worker);
         }
         if (unit.workerCfg.allowEquip)
         {
             // When allowEquip is set, this result replaces the work-prop pick, even with null.
-            prop = list.Find(item => Tool.LoginDis(unit, item.transform.position.x) < 10 && item.cfg.equip && unit.skinState[item.cfg.addPoint] == 0);
+            prop = list.Find(item => Tool.LogicDis(unit, item.transform.position.x) < 10 && item.cfg.equip && unit.skinState[item.cfg.addPoint] == 0);
         }
         if (!prop && unit.workerCfg.allowPyroxene)
         {
-            prop = list.Find(item => (!item.tribute || unit.Worker == WorkType.Taxer) && (!item.cfg.equip && Tool.LoginDis(unit, item.transform.position.x) < 3 && item.cfg.workType == WorkType.None));
+            prop = list.Find(item => (!item.tribute || unit.Worker == WorkType.Taxer) && (!item.cfg.equip && Tool.LogicDis(unit, item.transform.position.x) < 3 && item.cfg.workType == WorkType.None));
         }
         return prop;
     }
@@ -74,13 +74,13 @@ public abstract class StudentStateBase : Unit_State_Base
     public float FindFreeSchool(bool haveWeight)
     {
         var schools = BattleManager.Builds.FindAll(item => item is SchoolBuild && item.Cfg.level > 0 && BattleManager.IsSafetyZone(item.Pos))
-              .OrderByDescending(item => Tool.LoginDis(item, unit.Pos)).ToList();
+              .OrderByDescending(item => Tool.LogicDis(item, unit.Pos)).ToList();
         if (haveWeight)
         {
             // Expects at least one school. Nearer schools weigh more, so distances 10 and 4 give
             // maxDis 15 and weights 5 and 11.
-            float maxDis = Tool.LoginDis(schools[0], unit.Pos) + 5;
-            var disList = schools.ConvertAll(item => maxDis - Tool.LoginDis(item, unit.Pos));
+            float maxDis = Tool.LogicDis(schools[0], unit.Pos) + 5;
+            var disList = schools.ConvertAll(item => maxDis - Tool.LogicDis(item, unit.Pos));
             float sum = Tool.Sum(disList);
             return Tool.RandomTake(schools, disList, sum, out int index, true).Pos.x;
         }

@@ -51,7 +51,7 @@ public class StudentState_Attack : StudentStateBase
         {
             attackTime -= Time.deltaTime;
             // Only during safety time does the unit chase a target beyond weapon range.
-            if (BattleManager.IsSafetyTime && target != null && Tool.LoginDis(target, unit) > unit.weapon.Range)
+            if (BattleManager.IsSafetyTime && target != null && Tool.LogicDis(target, unit) > unit.weapon.Range)
             {
                 unit.Move(target, 0.8f);
             }

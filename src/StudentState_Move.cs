@@ -110,7 +110,7 @@ public class StudentState_Move : StudentStateBase
             unit.targetPos = new Vector3(targetX, unit.Pos.y, unit.Pos.z);
 
             // Within 0.1 units counts as arrived, and the job decides the next state.
-            if (Tool.LoginDis(targetX, unit) < 0.1f)
+            if (Tool.LogicDis(targetX, unit) < 0.1f)
             {
                 switch (unit.Worker)
                 {
@@ -163,7 +163,7 @@ public class StudentState_Move : StudentStateBase
 
                     // Within 12 units of town, speed drops to 0.5 for every job and overrides
                     // Wander's 0.9.
-                    if (Tool.LoginDis(unit.Pos, BattleManager.TownVector) < 12)
+                    if (Tool.LogicDis(unit.Pos, BattleManager.TownVector) < 12)
                     {
                         speed = 0.5f;
                     }
@@ -176,7 +176,7 @@ public class StudentState_Move : StudentStateBase
         {
             // During safety time, a reason to flee ends the walk like arrival rather than
             // switching to Flee.
-            if (Flee() || Tool.LoginDis(targetX, unit) < 0.1f)
+            if (Flee() || Tool.LogicDis(targetX, unit) < 0.1f)
             {
                 switch (unit.Worker)
                 {

@@ -71,7 +71,7 @@ public class StudentState_Work : StudentStateBase
                 case WorkType.Trader:
                     if (Reach(targetX, 1))
                     {
-                        if (Tool.LoginDis(startX, targetX) > 1)
+                        if (Tool.LogicDis(startX, targetX) > 1)
                             unit.wealth++;
                         startX = targetX;
                         targetX = FindFreeSchool(true);
@@ -104,7 +104,7 @@ public class StudentState_Work : StudentStateBase
     /// </summary>
     private bool Reach(float x, float scale)
     {
-        if (Tool.LoginDis(x, unit) < 0.1f)
+        if (Tool.LogicDis(x, unit) < 0.1f)
             return true;
         unit.Move(x, scale);
         return false;

@@ -5,12 +5,12 @@ using UnityEngine;
 public class TimerSystem
 {
     float tick, lastTime;
-    private List<LoginTimer> list;
+    private List<LogicTimer> list;
     public TimerSystem()
     {
         tick = Time.deltaTime;
         lastTime = Time.time;
-        list = new List<LoginTimer>();
+        list = new List<LogicTimer>();
     }
     public void Update()
     {
@@ -33,8 +33,8 @@ public class TimerSystem
     public void CreateTimer(Action cb, float waitTime,int counter, Action prgcb = null)
     {
         if (counter == 0) return;
-        LoginTimer loginTimer = new LoginTimer(cb, waitTime, counter, prgcb);
-        list.Add(loginTimer);
+        LogicTimer logicTimer = new LogicTimer(cb, waitTime, counter, prgcb);
+        list.Add(logicTimer);
     }
     public void RemoveTimer(Action cb)
     {
@@ -47,7 +47,7 @@ public class TimerSystem
         }
     }
 }
-public class LoginTimer
+public class LogicTimer
 {
     float timeMax;
     float timeNow;
@@ -63,7 +63,7 @@ public class LoginTimer
     /// </summary>
     /// <param name="time">计时器时间</param>
     /// <param name="counter">最大计时</param>
-    public LoginTimer(Action cb, float time, int counter, Action prgcb = null)
+    public LogicTimer(Action cb, float time, int counter, Action prgcb = null)
     {
         timeMax = timeNow = time;
         this.cb = cb;
@@ -91,6 +91,6 @@ public class LoginTimer
     public override bool Equals(object obj) => base.Equals(obj);
     public override int GetHashCode() => base.GetHashCode();
     public override string ToString() => base.ToString();
-    public static bool operator ==(LoginTimer a, Action b) => a.cb == b;
-    public static bool operator !=(LoginTimer a, Action b) => a.cb != b;
+    public static bool operator ==(LogicTimer a, Action b) => a.cb == b;
+    public static bool operator !=(LogicTimer a, Action b) => a.cb != b;
 }

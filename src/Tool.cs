@@ -14,20 +14,20 @@ public static class Tool
     /// <summary>
     /// 地图横向距离
     /// </summary>
-    public static float LoginDis(float a, float b) => Mathf.Abs(a - b);
-    public static float LoginDis(float a, Vector3 b) => LoginDis(a, b.x);
-    public static float LoginDis(float a, BaseMono b) => LoginDis(a, b.Pos.x);
-    public static float LoginDis(Vector3 a, float b) => LoginDis(a.x, b);
-    public static float LoginDis(Vector3 a, Vector3 b) => LoginDis(a.x, b.x);
-    public static float LoginDis(Vector3 a, BaseMono b) => LoginDis(a.x, b.Pos.x);
-    public static float LoginDis(BaseMono a, float b) => LoginDis(a.Pos.x, b);
-    public static float LoginDis(BaseMono a, Vector3 b) => LoginDis(a.Pos.x, b.x);
-    public static float LoginDis(BaseMono a, BaseMono b) => LoginDis(a.Pos.x, b.Pos.x);
+    public static float LogicDis(float a, float b) => Mathf.Abs(a - b);
+    public static float LogicDis(float a, Vector3 b) => LogicDis(a, b.x);
+    public static float LogicDis(float a, BaseMono b) => LogicDis(a, b.Pos.x);
+    public static float LogicDis(Vector3 a, float b) => LogicDis(a.x, b);
+    public static float LogicDis(Vector3 a, Vector3 b) => LogicDis(a.x, b.x);
+    public static float LogicDis(Vector3 a, BaseMono b) => LogicDis(a.x, b.Pos.x);
+    public static float LogicDis(BaseMono a, float b) => LogicDis(a.Pos.x, b);
+    public static float LogicDis(BaseMono a, Vector3 b) => LogicDis(a.Pos.x, b.x);
+    public static float LogicDis(BaseMono a, BaseMono b) => LogicDis(a.Pos.x, b.Pos.x);
     /// <summary>
     /// 边缘距离(减去半宽)
     /// </summary>
-    public static float CollisionDis(this BaseMono a, BaseMono b) => LoginDis(a, b) - (a.width + b.width) / 2;
-    public static float CollisionDis(Vector3 a, BaseMono b) => LoginDis(a, b) - b.width / 2;
+    public static float CollisionDis(this BaseMono a, BaseMono b) => LogicDis(a, b) - (a.width + b.width) / 2;
+    public static float CollisionDis(Vector3 a, BaseMono b) => LogicDis(a, b) - b.width / 2;
     public static float CollisionDis(BaseMono a, Vector3 b) => CollisionDis(b, a);
     public static bool IsLeft(float x) => x < BattleManager.TownVector;
     public static bool In(this float value, float min, float max) => value >= min && value <= max;

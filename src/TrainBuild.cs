@@ -20,7 +20,7 @@ public class TrainBuild : BuildBase
     }
     protected override void Operate()
     {
-        if(Tool.LoginDis(vector[0], Pos.x) < 1)
+        if(Tool.LogicDis(vector[0], Pos.x) < 1)
         {
             debus = false;
             GameRoot.CreateMover(transform, vector[1], 8, -1, (trans) => Arrived());
@@ -29,7 +29,7 @@ public class TrainBuild : BuildBase
             AudioManaqer.PlayRes("Effect/SE_Wind_02", true, -1, 0.5f);
             return;
         }
-        else if (Tool.LoginDis(vector[1], Pos.x) < 1)
+        else if (Tool.LogicDis(vector[1], Pos.x) < 1)
         {
             debus = false;
             GameRoot.CreateMover(transform, vector[0], 8, -1, (trans) => Arrived());

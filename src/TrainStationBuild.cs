@@ -15,7 +15,7 @@ public class TrainStationBuild : BuildBase
         base.Init();
         if (ArchivesData_SO.isLoad)
         {
-            Vector2 find = ArchivesData_SO.playArchive.track.Find((item) => Tool.LoginDis(Pos, item.x) < 2);
+            Vector2 find = ArchivesData_SO.playArchive.track.Find((item) => Tool.LogicDis(Pos, item.x) < 2);
             if(find != default(Vector2))
             {
                 canOperate = false;

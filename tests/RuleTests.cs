@@ -36,7 +36,7 @@ public class RuleTests
     public void DistancesGoAlongTheMapAndEdgeDistancesTakeOffHalfWidths()
     {
         Box a = NewBox(2, 1), b = NewBox(5, 3);
-        Assert.Equal((5f, 3f, 3f), (Tool.LoginDis(3f, -2f), Tool.LoginDis(new Vector3(1, 5, 0), new Vector3(4, -3, 9)), Tool.LoginDis(a, b)));
+        Assert.Equal((5f, 3f, 3f), (Tool.LogicDis(3f, -2f), Tool.LogicDis(new Vector3(1, 5, 0), new Vector3(4, -3, 9)), Tool.LogicDis(a, b)));
         Assert.Equal((1f, 3.5f, 3.5f), (a.CollisionDis(b), Tool.CollisionDis(Vector3.zero, b), Tool.CollisionDis(b, new Vector3(0, 9, 9))));
         b.Pos = new Vector3(3, 0, 0);
         Assert.Equal(-1, a.CollisionDis(b));
