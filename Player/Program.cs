@@ -45,14 +45,14 @@ public static class Program
         return 0;
     }
 
-    /// <summary>GameRoot with its map config, AudioManaqer, InputManager and the UI canvas: kept across scenes with GameRoot.</summary>
+    /// <summary>GameRoot with its map config, AudioManager, InputManager and the UI canvas: kept across scenes with GameRoot.</summary>
     static void BuildFirstScene()
     {
         var root = new GameObject("GameRoot");
         root.SetActive(false);
         root.AddComponent<GameRoot>().mapCfg = Resources.Load<MapCfg>("GameData/Map/Abydos");
 
-        var audio = AddChild(root, "AudioManaqer").AddComponent<AudioManaqer>();
+        var audio = AddChild(root, "AudioManager").AddComponent<AudioManager>();
         audio.audioMixer = new AudioMixer("Music", "Sound");
         audio.list = new[] { "Upgradate", "Upset", "Success", "Sweat", "C1", "C2", "C3", "C4", "C5", "C6", "C7", "UI_Gacha_SR", "Dot", "Music" }
             .Select(n => new KVP<string, AudioClip>("", Resources.Load<AudioClip>("Audio/Sound/" + n))).ToList();

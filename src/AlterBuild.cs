@@ -68,7 +68,7 @@ public class AlterBuild : BuildBase
             //升级提示
             if (!ArchivesData_SO.isLoad)
             {
-                AudioManaqer.PlayRes("UI_Victory_ST_01");
+                AudioManager.PlayRes("UI_Victory_ST_01");
             }
         }
         else

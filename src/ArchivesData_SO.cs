@@ -52,7 +52,7 @@ public class ArchivesData_SO : ArchivesDataBase_SO<ArchivesData_SO>
     {
         Screen.fullScreen = ShowMode > 0;
         foreach (var key in new[] { "V_Music", "V_Sound" })
-            AudioManaqer.Instance.audioMixer.SetFloat(key, Mathf.Log10(Mathf.Max(this[key], 0.0001f)) * 20);
+            AudioManager.Instance.audioMixer.SetFloat(key, Mathf.Log10(Mathf.Max(this[key], 0.0001f)) * 20);
         if (save)
             Save(true);
     }

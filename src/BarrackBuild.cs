@@ -42,7 +42,7 @@ public class BarrackBuild : BuildBase
         || BattleManager.Player.CollisionDis(this) < 1)
         {
             empowerment = Singleton<BattleManager>.Instance.dayTime;
-            AudioManaqer.PlayRes("Effect/SE_Alarm_02", true, -1, 1f, 1f, Pos);
+            AudioManager.PlayRes("Effect/SE_Alarm_02", true, -1, 1f, 1f, Pos);
 
             GameRoot.CreateTimer(() => { if (this) Singleton<BattleManager>.Instance.CreateUnit(Patrol.RandomTake(), Pos.x); }, 2);
         }
@@ -50,7 +50,7 @@ public class BarrackBuild : BuildBase
     }
     public override void OnDead()
     {
-        AudioManaqer.PlayRes("Build_Ruin");
+        AudioManager.PlayRes("Build_Ruin");
         //停止警报声
         Singleton<CreditorController>.Instance.gameObject.SetActive(false);
         //标旗失效
@@ -92,7 +92,7 @@ public class BarrackBuild : BuildBase
         if (hitCool < 0)
         {
             hitCool = 10;
-            AudioManaqer.PlayRes("Effect/SFX_Common_Flute", true, -1, 1f, 1f, Pos);
+            AudioManager.PlayRes("Effect/SFX_Common_Flute", true, -1, 1f, 1f, Pos);
 
             for (int i = 0, r = Random.Range(2, 5); i < r; i++)
             {

@@ -191,7 +191,7 @@ public class BattleManager : Singleton<BattleManager>, Archives
         PayScale = 1;
         DayWnd.Refresh(day);
         CameraManager.UpdateSun();
-        AudioManaqer.PlayRes("Effect/6AMChime", true, -1, 1, 0, default);
+        AudioManager.PlayRes("Effect/6AMChime", true, -1, 1, 0, default);
         // 重建建筑
         for (int i = 0; i < data_SO.buildsID.Length; i++)
         {
@@ -324,7 +324,7 @@ public class BattleManager : Singleton<BattleManager>, Archives
             CreatMapBase();
         }
         CameraManager.Init();
-        AudioManaqer.PlayBGM("Water Drop", true, 0.5f);
+        AudioManager.PlayBGM("Water Drop", true, 0.5f);
         LogicalTick += SetLightColor;
     }
 
@@ -436,8 +436,8 @@ public class BattleManager : Singleton<BattleManager>, Archives
         switch (NightType) 
         {
             case NightType.Red:
-                AudioManaqer.PlayBGM("Oxygen Destroyer", true, 1f);
-                AudioManaqer.PlayRes("Effect/Night_WolfHowl_0" + UnityEngine.Random.Range(1, 5).ToString(), true, -1, 0.25f, 0, default);
+                AudioManager.PlayBGM("Oxygen Destroyer", true, 1f);
+                AudioManager.PlayRes("Effect/Night_WolfHowl_0" + UnityEngine.Random.Range(1, 5).ToString(), true, -1, 0.25f, 0, default);
                 foreach (var item in Students)
                 {
                     item.State = UnitState.Move;
@@ -446,8 +446,8 @@ public class BattleManager : Singleton<BattleManager>, Archives
             case NightType.Blue:
                 break;
             default:
-                AudioManaqer.PlayRes("Effect/Night_WolfHowl_0" + UnityEngine.Random.Range(1, 5).ToString(), true, -1, 0.25f, 0, default);
-                AudioManaqer.PlayBGM("theme_" + Tool.RandomTake(new List<string>() { "69", "92" }), true, 1f);
+                AudioManager.PlayRes("Effect/Night_WolfHowl_0" + UnityEngine.Random.Range(1, 5).ToString(), true, -1, 0.25f, 0, default);
+                AudioManager.PlayBGM("theme_" + Tool.RandomTake(new List<string>() { "69", "92" }), true, 1f);
                 foreach (var item in Students)
                 {
                     if (item.Worker is not (WorkType.Warrior or WorkType.Entourage) || item.State is not (UnitState.Work or UnitState.Attack))
@@ -470,16 +470,16 @@ public class BattleManager : Singleton<BattleManager>, Archives
         PayScale = 1;
         DayWnd.Refresh(day);
         CameraManager.UpdateSun();
-        AudioManaqer.PlayRes("Effect/6AMChime", true, -1, 1, 0, default);
+        AudioManager.PlayRes("Effect/6AMChime", true, -1, 1, 0, default);
         switch (NightType)
         {
             case NightType.Red:
-                AudioManaqer.PlayBGM("Water Drop", true, 0.5f);
+                AudioManager.PlayBGM("Water Drop", true, 0.5f);
                 break;
             case NightType.Blue:
                 break;
             default:
-                AudioManaqer.PlayBGM("Water Drop", true, 0.5f);
+                AudioManager.PlayBGM("Water Drop", true, 0.5f);
                 break;
         }
         foreach (var item in Students)
@@ -887,7 +887,7 @@ public class BattleManager : Singleton<BattleManager>, Archives
                 float shift = Tool.LogicDis(barrackLeft, BuildBase.Flags[0].Pos) / 2;
                 GameRoot.CreateTimer(() => {
                     CreateEnemy(true);
-                    AudioManaqer.PlayRes("Effect/UI_Alarm", true, -1, 0.5f, 2, BuildBase.Flags[0].Pos);
+                    AudioManager.PlayRes("Effect/UI_Alarm", true, -1, 0.5f, 2, BuildBase.Flags[0].Pos);
                 }, Mathf.Max(dayTime * 0.5f - shift, 10), 1); 
             }
             if (SetDeploymentBuild(false) && enemyWave[1].Count > 0)
@@ -897,7 +897,7 @@ public class BattleManager : Singleton<BattleManager>, Archives
                 GameRoot.CreateTimer(() =>
                 {
                     CreateEnemy(false);
-                    AudioManaqer.PlayRes("Effect/UI_Alarm", true, -1, 0.5f, 2, BuildBase.Flags[1].Pos);
+                    AudioManager.PlayRes("Effect/UI_Alarm", true, -1, 0.5f, 2, BuildBase.Flags[1].Pos);
                 }, Mathf.Max(dayTime * 0.5f - shift, 10), 1);
             }
             showList1 = enemyWave[0];

@@ -41,7 +41,7 @@ public partial class BoxManager : Singleton<BoxManager>, Archives
             submitTime = submitInterval;
             Pyroxene--;
             submitItems.Add(Prop_Pyroxene.Submit(player.Pos + Vector3.up, meetFrameRoot.GetChild(submitItems.Count).position + Vector3.back));
-            AudioManaqer.Play("C" + (submitItems.Count % 7 + 1), -1, 0.5f);
+            AudioManager.Play("C" + (submitItems.Count % 7 + 1), -1, 0.5f);
             targetBuild.Submit();
             if (submitItems.Count == targetBuild.resMeet)
             {
@@ -60,7 +60,7 @@ public partial class BoxManager : Singleton<BoxManager>, Archives
 
     private void SubmitFailed()
     {
-        AudioManaqer.Play("Upset");
+        AudioManager.Play("Upset");
         inSubmit = false;
         foreach (var item in submitItems)
         {
@@ -70,7 +70,7 @@ public partial class BoxManager : Singleton<BoxManager>, Archives
     }
     private void SubmitSuccess(BuildBase build)
     {
-        AudioManaqer.Play("Success");
+        AudioManager.Play("Success");
         build?.Handle();
         for (int i = submitItems.Count - 1; i >= 0; i--)
             Destroy(submitItems[i]);

@@ -21,7 +21,7 @@ public partial class BoxManager : Singleton<BoxManager>,Archives
             {
                 var item = Instantiate(Instance.prefab, Instance.transform.position + new Vector3(Random.Range(-0.1f,0.1f), Random.Range(1.7f,3.4f), Random.Range(-0.1f, 0.1f)), Random.rotation, Instance.transform);
                 Instance.items.Add(item);
-                AudioManaqer.PlayRes("Effect/SE_Gear_01", true, -1, 0.5f, 0, default);
+                AudioManager.PlayRes("Effect/SE_Gear_01", true, -1, 0.5f, 0, default);
             }
             else
             {
@@ -109,7 +109,7 @@ public partial class BoxManager : Singleton<BoxManager>,Archives
         {
             if (items[i] && items[i].transform.position.y < -1)
             {
-                AudioManaqer.Play("Sweat", -1, 0.5f);
+                AudioManager.Play("Sweat", -1, 0.5f);
                 DestroyImmediate(items[i]);
                 items.Remove(items[i]);
                 pyroxene--;
@@ -161,11 +161,11 @@ public partial class BoxManager : Singleton<BoxManager>,Archives
                 {
                     Pyroxene--;
                     Prop_Pyroxene.Creat(player.Pos + Vector3.up + Vector3.back, 1, false, true, BattleManager.Player);
-                    AudioManaqer.PlayRes("Effect/SE_Throw_02", true, -1, 0.5f, 0, default);
+                    AudioManager.PlayRes("Effect/SE_Throw_02", true, -1, 0.5f, 0, default);
                 }
                 else
                 {
-                    AudioManaqer.Play("Upset");
+                    AudioManager.Play("Upset");
                 }
 
             discardTime = 0;

@@ -161,7 +161,7 @@ public class BuildBase : BaseMono
                     pos.y = 1.5f;
                     GameRoot.CreateMover(transform, pos, 2, callback: trans =>
                     {
-                        AudioManaqer.Play("Upgradate");
+                        AudioManager.Play("Upgradate");
 
                         Init();
                     });
@@ -174,7 +174,7 @@ public class BuildBase : BaseMono
                     Debug.LogWarning(name + "创建的动时间" + GetComponent<Animator>().GetAnimStateLenght("Create"));
                     GameRoot.CreateTimer(() =>
                     {
-                        AudioManaqer.Play("Upgradate");
+                        AudioManager.Play("Upgradate");
                         Init();
                     }, GetComponent<Animator>().GetAnimStateLenght("Create"), 1);
                     break;

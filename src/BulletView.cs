@@ -23,7 +23,7 @@ public class BulletView : MonoBehaviour
     {
         float dir = firePoint == origin.firePoint ? (origin.transform.GetChild(0).localEulerAngles.y < 180 ? 1 : -1) : (Tool.IsLeft(firePoint.position.x) ? -1 : 1);
         if (weapon.emitSound)
-            AudioManaqer.Play(weapon.emitSound, -1, 1f, 2f, firePoint.position);
+            AudioManager.Play(weapon.emitSound, -1, 1f, 2f, firePoint.position);
         BulletView bullet = null;
         //霰弹分为多发,按弧度散开
         for (int i = 0, count = weapon.type == BulletState.SHRAONEL ? 5 : 1; i < count; i++)
@@ -103,6 +103,6 @@ public class BulletView : MonoBehaviour
             return;
         target.Hit(origin);
         if (weapon.hitSound)
-            AudioManaqer.Play(weapon.hitSound, -1, 1f, 2f, target.Pos);
+            AudioManager.Play(weapon.hitSound, -1, 1f, 2f, target.Pos);
     }
 }

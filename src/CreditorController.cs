@@ -94,7 +94,7 @@ public class CreditorController : Singleton<CreditorController>
         }
         if (nextPos == -2 && Singleton<BattleManager>.Instance.time >= returnTime)
         {
-            AudioManaqer.PlayRes("Effect/UI_Pad_Close", true, -1, 0.5f, 1, transform.position);
+            AudioManager.PlayRes("Effect/UI_Pad_Close", true, -1, 0.5f, 1, transform.position);
             CompletePayment();
             return;
         }

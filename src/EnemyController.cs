@@ -72,7 +72,7 @@ public class EnemyController : UnitController
             BulletView.CreateBullet(this, weapon, firePoint);
         else
         {
-            if (weapon.emitSound) AudioManaqer.Play(weapon.emitSound, -1, 1f, 2f, transform.position);
+            if (weapon.emitSound) AudioManager.Play(weapon.emitSound, -1, 1f, 2f, transform.position);
             if (blocked)
                 blocked.Hit(this);
             else
@@ -83,7 +83,7 @@ public class EnemyController : UnitController
             }
 
             if (weapon.hitSound)
-                AudioManaqer.Play(weapon.hitSound, -1, 1f, 2f, transform.position);
+                AudioManager.Play(weapon.hitSound, -1, 1f, 2f, transform.position);
         }
 
     }

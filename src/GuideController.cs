@@ -48,7 +48,7 @@ public class GuideController : Singleton<GuideController>
             Instantiate(BattleManager.Cfg.guider, new Vector3(BattleManager.Player.Pos.x, 1.5f, 2), default, BattleManager.Instance.studentRoot);
         }
         if (Instance.list.Count == 0)
-            AudioManaqer.PlayRes("Effect/SE_Wind_01", true, -1, 0.5f, 0f, default(Vector3));
+            AudioManager.PlayRes("Effect/SE_Wind_01", true, -1, 0.5f, 0f, default(Vector3));
         Instance.list.AddRange(info);
         if(!WindowRoot<SelectWnd>.State)
             WindowRoot<GuideWnd>.WndState(true);

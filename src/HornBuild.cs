@@ -18,7 +18,7 @@ public class HornBuild : BuildBase
 
     protected override void Operate()
     {
-        AudioManaqer.PlayRes("Effect/Effect_Horn", true);
+        AudioManager.PlayRes("Effect/Effect_Horn", true);
         canOperate = false;
         int count = 0;
 

@@ -52,7 +52,7 @@ public class PlayerController : UnitController
             var t = Mathf.Min(BoxManager.Pyroxene, UnityEngine.Random.Range(1, Mathf.Clamp(BoxManager.Pyroxene / 5, 0, 5)));
             BoxManager.Pyroxene -= t;
             Prop_Pyroxene.Creat(Pos + Vector3.up + Vector3.back, t, false, linkPar: this);
-            AudioManaqer.PlayRes("Effect/SE_Throw_02", true, -1, 0.5f, 0f, default(Vector3));
+            AudioManager.PlayRes("Effect/SE_Throw_02", true, -1, 0.5f, 0f, default(Vector3));
         }
         else
         {

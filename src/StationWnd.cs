@@ -26,14 +26,14 @@ public class StationWnd : WindowRoot<StationWnd>
         {
             build.markRoot.position = build.Pos;
             GameRoot.CreateTimer(build.Set, 1f);
-            AudioManaqer.Play("Dot", -1, 1f, 0f, default(Vector3));
+            AudioManager.Play("Dot", -1, 1f, 0f, default(Vector3));
             WndState(false);
             return;
         }
         if (InputManager.GetDown(InputState.Down))
         {
             GameRoot.CreateTimer(build.Set, 1f);
-            AudioManaqer.Play("Music", -1, 1f, 0f, default(Vector3));
+            AudioManager.Play("Music", -1, 1f, 0f, default(Vector3));
             WndState(false);
             return;
         }

@@ -135,7 +135,7 @@ public class StudentController : UnitController
         }
         else return false;
         if(!ArchivesData_SO.isLoad)
-            AudioManaqer.Play("UI_Gacha_SR", -1, 1f, 1f, Pos);
+            AudioManager.Play("UI_Gacha_SR", -1, 1f, 1f, Pos);
         return true;
     }
     private void SetWorker()
@@ -146,7 +146,7 @@ public class StudentController : UnitController
             case WorkType.None:
                 TieRoot.gameObject.SetActive(true);
                 if (!ArchivesData_SO.isLoad)
-                    AudioManaqer.PlayRes("Effect/UI_Gacha_SR", aud, true, 1f, false, 1f);
+                    AudioManager.PlayRes("Effect/UI_Gacha_SR", aud, true, 1f, false, 1f);
                 State = UnitState.Work;
                 break;
             //白泽员工
@@ -180,14 +180,14 @@ public class StudentController : UnitController
             //贡税员
             case WorkType.Taxer:
                 if (!ArchivesData_SO.isLoad)
-                    AudioManaqer.PlayRes("Effect/UI_Timeline_ExsCutin", aud, true, 1f, false, 1f);
+                    AudioManager.PlayRes("Effect/UI_Timeline_ExsCutin", aud, true, 1f, false, 1f);
                 State = UnitState.Work;
                 BattleManager.Taxer = this;
                 break;
             //未知工种
             default:
                 if (!ArchivesData_SO.isLoad)
-                    AudioManaqer.PlayRes("Effect/UI_Timeline_ExsCutin", aud, true, 1f, false, 1f);
+                    AudioManager.PlayRes("Effect/UI_Timeline_ExsCutin", aud, true, 1f, false, 1f);
                 State = BattleManager.IsSafetyTime ? UnitState.Work : UnitState.Rest;
                 break;
         }
@@ -318,6 +318,6 @@ public class StudentController : UnitController
                 }
         }
         if(!ArchivesData_SO.isLoad && !string.IsNullOrEmpty(str))
-            AudioManaqer.PlayRes(str, aud, true, 1f, false, 1f);
+            AudioManager.PlayRes(str, aud, true, 1f, false, 1f);
     }
 }

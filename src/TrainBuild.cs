@@ -26,7 +26,7 @@ public class TrainBuild : BuildBase
             GameRoot.CreateMover(transform, vector[1], 8, -1, (trans) => Arrived());
             BattleManager.Player.transform.parent = transform;
             BattleManager.Player.transform.localPosition = new Vector3(0, 0.5f, 0);
-            AudioManaqer.PlayRes("Effect/SE_Wind_02", true, -1, 0.5f);
+            AudioManager.PlayRes("Effect/SE_Wind_02", true, -1, 0.5f);
             return;
         }
         else if (Tool.LogicDis(vector[1], Pos.x) < 1)
@@ -35,7 +35,7 @@ public class TrainBuild : BuildBase
             GameRoot.CreateMover(transform, vector[0], 8, -1, (trans) => Arrived());
             BattleManager.Player.transform.parent = transform;
             BattleManager.Player.transform.localPosition = new Vector3(0, 0.5f, 0);
-            AudioManaqer.PlayRes("Effect/SE_Wind_02", true, -1, 0.5f);
+            AudioManager.PlayRes("Effect/SE_Wind_02", true, -1, 0.5f);
             return;
         }
         debus = true;
@@ -45,7 +45,7 @@ public class TrainBuild : BuildBase
     private void Arrived()
     {
         if(!debus)
-            AudioManaqer.PlayRes("Effect/UI_Rank_ST_01", true, -1, 0.5f);
+            AudioManager.PlayRes("Effect/UI_Rank_ST_01", true, -1, 0.5f);
         BattleManager.Player.transform.parent = Singleton<BattleManager>.Instance.studentRoot;
         BattleManager.Player.Pos = new Vector3(BattleManager.Player.Pos.x, 1.5f, 2);
         

@@ -107,7 +107,7 @@ public class TrainStationBuild : BuildBase
         {
             if(props.Contains(build) && props.Find((item) => item.mark != null) == null)
             {
-                AudioManaqer.PlayRes("Effect/UI_Gacha_Normal_05");
+                AudioManager.PlayRes("Effect/UI_Gacha_Normal_05");
                 BattleManager.CreatBuilding(ResManager.LoadRes<GameObject>("Prefab/Build/Train"), Pos.x, 0, Singleton<BattleManager>.Instance.buildRoot).GetComponent<TrainBuild>().vector = new Vector3[2] { Pos, markRoot.position };
                 markRoot.gameObject.SetActive(false);
             }

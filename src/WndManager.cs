@@ -26,7 +26,7 @@ public class WndManager : Singleton<WndManager>
         FrontWnd.WndState(true);
         PEInputWnd.WndState(false);
         DayWnd.WndState(false);
-        AudioManaqer.PlayBGM("Signal of Abydos", true, 0.8f);
+        AudioManager.PlayBGM("Signal of Abydos", true, 0.8f);
     }
     private void Update()
     {

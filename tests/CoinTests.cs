@@ -20,15 +20,15 @@ public class CoinTests
     [Fact]
     public void EmptyPurseThrowsNothingAndAnEarlyReleaseGivesTheCoinsBack()
     {
-        string output = Run.Game(Run.Play + "; tap S; wait 0.2; dump GameRoot/AudioManaqer; dump MapRoot/Prop"
+        string output = Run.Game(Run.Play + "; tap S; wait 0.2; dump GameRoot/AudioManager; dump MapRoot/Prop"
             + "; press GameRoot/Canvas/PEInputWnd/Right; wait 11.7; release GameRoot/Canvas/PEInputWnd/Right; wait 0.5; dump BoxManager"
-            + "; down S; wait 1; up S; wait 0.1; dump GameRoot/AudioManaqer; wait 2; dump BoxManager; dump MapRoot/Build");
-        Assert.Contains("playing=Upset", output.Substring(output.IndexOf("> dump GameRoot/AudioManaqer")).Split("> dump MapRoot/Prop")[0]);
+            + "; down S; wait 1; up S; wait 0.1; dump GameRoot/AudioManager; wait 2; dump BoxManager; dump MapRoot/Build");
+        Assert.Contains("playing=Upset", output.Substring(output.IndexOf("> dump GameRoot/AudioManager")).Split("> dump MapRoot/Prop")[0]);
         Assert.Equal(22, Count(Run.After(output, "dump MapRoot/Prop").Split("> press")[0], "Coin\\(Clone\\)"));
         string[] purses = Regex.Split(output, "> dump BoxManager").Skip(1).ToArray();
         int before = Count(purses[0].Split("> down S")[0], "PurseCoin");
         Assert.True(before >= 20);
-        Assert.Contains("playing=Upset", Run.After(output, "dump GameRoot/AudioManaqer"));
+        Assert.Contains("playing=Upset", Run.After(output, "dump GameRoot/AudioManager"));
         Assert.Equal(before, Count(purses[1], "PurseCoin"));
         Assert.Contains("School_0(Clone)", Run.After(output, "dump MapRoot/Build"));
     }

@@ -53,20 +53,20 @@ public class MenuTests
     [Fact]
     public void MenuMusicFadesInAndTheBattleFadesItOutForItsOwn()
     {
-        var music = Run.Outputs(Run.Game("wait 1; dump GameRoot/AudioManaqer; wait 5; dump GameRoot/AudioManaqer; click GameRoot/Canvas/FrontWnd/Play; wait 6; dump GameRoot/AudioManaqer"), "dump GameRoot/AudioManaqer");
+        var music = Run.Outputs(Run.Game("wait 1; dump GameRoot/AudioManager; wait 5; dump GameRoot/AudioManager; click GameRoot/Canvas/FrontWnd/Play; wait 6; dump GameRoot/AudioManager"), "dump GameRoot/AudioManager");
         Assert.Matches(@"playing=Signal of Abydos@Music:0\.1\d", music[0]);
         Assert.Contains("playing=Signal of Abydos@Music:0.8", music[1]);
         Assert.DoesNotContain("Signal of Abydos", music[2]);
         Assert.Contains("playing=Water Drop@Music:0.5", music[2]);
         // Play at once, while the menu music still fades in: the idle source's fade-out does not stop the battle's music
-        Assert.Contains("playing=Water Drop@Music", Run.After(Run.Game(Run.Play + "; wait 1; dump GameRoot/AudioManaqer"), "dump"));
+        Assert.Contains("playing=Water Drop@Music", Run.After(Run.Game(Run.Play + "; wait 1; dump GameRoot/AudioManager"), "dump"));
     }
 
     [Fact]
     public void ASoundWithSpaceFadesWithItsDistanceFromTheCamera()
     {
         // the night's first alarm sounds at the left flag (x 138), 8.88 from the camera on the player (x 146.88): 1 - 8.88 * 2 / 20
-        string output = Run.Game(Run.Play + "; down D; wait 11.2; up D; wait 340" + string.Concat(Enumerable.Repeat("; wait 0.5; dump GameRoot/AudioManaqer", 40)));
+        string output = Run.Game(Run.Play + "; down D; wait 11.2; up D; wait 340" + string.Concat(Enumerable.Repeat("; wait 0.5; dump GameRoot/AudioManager", 40)));
         Assert.Contains("playing=UI_Alarm@Sound:0.11", output);
     }
 }

@@ -7,7 +7,7 @@ namespace BaseLibrary
     /// <summary>
     /// 音效管理器
     /// </summary>
-    public class AudioManaqerBase<T> : Singleton<T> where T : AudioManaqerBase<T>
+    public class AudioManagerBase<T> : Singleton<T> where T : AudioManagerBase<T>
     {
         /// <summary>
         /// Used both as the distance range for fading and as the step count of the music fade-in.

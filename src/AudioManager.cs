@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.Audio;
 
-public class AudioManaqer : BaseLibrary.AudioManaqerBase<AudioManaqer>
+public class AudioManager : BaseLibrary.AudioManagerBase<AudioManager>
 {
     protected override void Start()
     {
