@@ -21,7 +21,7 @@ public class AfforestManager : Singleton<AfforestManager>, Archives
                 targetType = value;
                 if (renderers != null)
                     Tool.StartSetMat(renderers)
-                     .Set(new string[] { "_MainTex", "_BlendTex" }, new Sprite[] { Singleton<AfforestManager>.Instance.GetSpirte(nowtype), Singleton<AfforestManager>.Instance.GetSpirte(targetType) })
+                     .Set(new string[] { "_MainTex", "_BlendTex" }, new Sprite[] { Singleton<AfforestManager>.Instance.GetSprite(nowtype), Singleton<AfforestManager>.Instance.GetSprite(targetType) })
                      .End();
                 Add();
             }
@@ -37,7 +37,7 @@ public class AfforestManager : Singleton<AfforestManager>, Archives
                 nowtype = value;
                 if (renderers != null)
                     Tool.StartSetMat(renderers)
-                     .Set(new string[] { "_MainTex", "_BlendTex" }, new Sprite[] { Singleton<AfforestManager>.Instance.GetSpirte(nowtype), Singleton<AfforestManager>.Instance.GetSpirte(targetType) })
+                     .Set(new string[] { "_MainTex", "_BlendTex" }, new Sprite[] { Singleton<AfforestManager>.Instance.GetSprite(nowtype), Singleton<AfforestManager>.Instance.GetSprite(targetType) })
                      .End();
                 Add();
             }
@@ -441,7 +441,7 @@ public class AfforestManager : Singleton<AfforestManager>, Archives
         }
     }
 
-    Sprite GetSpirte(AfforestType type) => afforestSprite[(int)type];
+    Sprite GetSprite(AfforestType type) => afforestSprite[(int)type];
     public void Set(bool isImprove, float posX, Color value, AfforestType targetType, bool isSource = true) => Set(isImprove, WS2AFS(posX), value, targetType, isSource);
     public void Set(bool isImprove, int index, Color value, AfforestType maxType, bool isSource)
     {

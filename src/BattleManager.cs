@@ -570,10 +570,10 @@ public class BattleManager : Singleton<BattleManager>, Archives
         }
 
         int dir = Player.Pos.x < cfg.townVect ? -1 : 1;
-        float xStart = cfg.townVect + dir * 14, delte = (Player.Pos.x - dir * 3 - xStart) / 22f;
+        float xStart = cfg.townVect + dir * 14, delta = (Player.Pos.x - dir * 3 - xStart) / 22f;
         for (int i = 0; i < 22; i++)
         {
-            Prop_Pyroxene.Creat(new Vector3(xStart + delte * i, 2, 2), 1, false, true, null, true);
+            Prop_Pyroxene.Creat(new Vector3(xStart + delta * i, 2, 2), 1, false, true, null, true);
         }
 
         #endregion

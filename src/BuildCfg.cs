@@ -171,12 +171,12 @@ public class BuildBase : BaseMono
             case BuildChangeMode.Anim:
                 {
                     GetComponent<Animator>().Play("Create");
-                    Debug.LogWarning(name + "创建的动时间" + GetComponent<Animator>().GetAnimStateLenght("Create"));
+                    Debug.LogWarning(name + "创建的动时间" + GetComponent<Animator>().GetAnimStateLength("Create"));
                     GameRoot.CreateTimer(() =>
                     {
                         AudioManager.Play("Upgradate");
                         Init();
-                    }, GetComponent<Animator>().GetAnimStateLenght("Create"), 1);
+                    }, GetComponent<Animator>().GetAnimStateLength("Create"), 1);
                     break;
                 }
         }
@@ -236,8 +236,8 @@ public class BuildBase : BaseMono
                 break;
             case BuildChangeMode.Anim:
                 GetComponent<Animator>().Play("Clear");
-                Debug.LogWarning(name + "清除的动时间" + GetComponent<Animator>().GetAnimStateLenght("Clear"));
-                GameRoot.CreateTimer(ClearComplete, GetComponent<Animator>().GetAnimStateLenght("Clear"), 1);
+                Debug.LogWarning(name + "清除的动时间" + GetComponent<Animator>().GetAnimStateLength("Clear"));
+                GameRoot.CreateTimer(ClearComplete, GetComponent<Animator>().GetAnimStateLength("Clear"), 1);
                 break;
         }
         //关闭标识
@@ -411,7 +411,7 @@ public class BuildBase : BaseMono
                     break;
                 case BuildChangeMode.Anim:
                     GetComponent<Animator>().Play("Clear");
-                    GameRoot.CreateTimer(OnDead, GetComponent<Animator>().GetAnimStateLenght("Clear"), 1);
+                    GameRoot.CreateTimer(OnDead, GetComponent<Animator>().GetAnimStateLength("Clear"), 1);
                     break;
             }
 

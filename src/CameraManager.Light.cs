@@ -93,10 +93,10 @@ public partial class CameraManager : Singleton<CameraManager>
         }
         return result;
     }
-    List<Vector2Int> Inside(Vector2 pos, float widht, float height)
+    List<Vector2Int> Inside(Vector2 pos, float width, float height)
     {
         var result = new List<Vector2Int>();
-        for (int i = Mathf.RoundToInt(Mathf.Max(pos.x - widht / 2, 0)); i < Mathf.RoundToInt(Mathf.Min(pos.x + widht / 2, visionGrid.Width)); i++)
+        for (int i = Mathf.RoundToInt(Mathf.Max(pos.x - width / 2, 0)); i < Mathf.RoundToInt(Mathf.Min(pos.x + width / 2, visionGrid.Width)); i++)
         {
             for (int j = Mathf.RoundToInt(pos.y - height / 2); j < Mathf.RoundToInt(Mathf.Min(pos.y + height / 2, visionGrid.Height)); j++)
             {

@@ -15,7 +15,7 @@ public class EndWnd : WindowRoot<EndWnd>
 
     protected override void FirstInitWnd()
     {
-        WndRootTool.SetCilck(back, () =>
+        WndRootTool.SetClick(back, () =>
         {
             start = false;
             CloseWnd();

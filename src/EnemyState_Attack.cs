@@ -25,7 +25,7 @@ public class EnemyState_Attack : EnemyStateBase
             return;
         }
         unit.AttackCool = attribute.weapon.attackSpeed;
-        attackTime = Tool.GetAnimStateLenght(unit.anim, "Attack");
+        attackTime = Tool.GetAnimStateLength(unit.anim, "Attack");
         if (unit.blocked)
         {
             targetBuild = unit.blocked;

@@ -5,14 +5,14 @@ public class FrontWnd : WindowRoot<FrontWnd>
 {
     [SerializeField] private Transform play;
     [SerializeField] private Transform continued;
-    [SerializeField] private Transform toGrallery;
+    [SerializeField] private Transform toGallery;
     [SerializeField] private Transform toSetting;
-    [SerializeField] private Transform verison;
+    [SerializeField] private Transform version;
 
     protected override void FirstInitWnd()
     {
-        WndRootTool.SetText(verison, "V " + Application.version);
-        WndRootTool.SetCilck(play, () => {
+        WndRootTool.SetText(version, "V " + Application.version);
+        WndRootTool.SetClick(play, () => {
 
             GetComponent<Animator>().Play("Exit");
             ArchivesData_SO.isLoad = false;
@@ -21,7 +21,7 @@ public class FrontWnd : WindowRoot<FrontWnd>
                 BattleManager.Init(GameRoot.Instance.mapCfg);
             });
         });
-        WndRootTool.SetCilck(continued, () => {
+        WndRootTool.SetClick(continued, () => {
 
             GetComponent<Animator>().Play("Exit");
             ArchivesData_SO.isLoad = true;

@@ -14,7 +14,7 @@ public class SettingWnd : WindowRoot<SettingWnd>
     protected override void FirstInitWnd()
     {
         // 返回
-        WndRootTool.SetCilck(setting.GetChild(0).GetChild(0), () => {
+        WndRootTool.SetClick(setting.GetChild(0).GetChild(0), () => {
 
             WndRootTool.SetActive(setting, false);
             WndRootTool.SetActive(menu);
@@ -22,7 +22,7 @@ public class SettingWnd : WindowRoot<SettingWnd>
             changeList.Clear();
         });
         // 保存
-        WndRootTool.SetCilck(setting.GetChild(0).GetChild(1), () => {
+        WndRootTool.SetClick(setting.GetChild(0).GetChild(1), () => {
 
             WndRootTool.SetActive(setting, false);
             WndRootTool.SetActive(menu);
@@ -35,7 +35,7 @@ public class SettingWnd : WindowRoot<SettingWnd>
 
             PlayData.Apply(true);
         });
-        WndRootTool.SetCilck(setting.GetChild(0).GetChild(2), () => {
+        WndRootTool.SetClick(setting.GetChild(0).GetChild(2), () => {
 
             WndRootTool.SetActive(setting, false);
             WndRootTool.SetActive(menu);
@@ -43,13 +43,13 @@ public class SettingWnd : WindowRoot<SettingWnd>
             changeList.Clear();
         });
         // 设置
-        WndRootTool.SetCilck(menu.GetChild(1).GetChild(0), () => {
+        WndRootTool.SetClick(menu.GetChild(1).GetChild(0), () => {
 
             WndRootTool.SetActive(menu, false);
             WndRootTool.SetActive(setting);
         });
         // 退出游戏
-        WndRootTool.SetCilck(menu.GetChild(1).GetChild(1), () => {
+        WndRootTool.SetClick(menu.GetChild(1).GetChild(1), () => {
 
             WndManager.OnExitGame();
         });

@@ -20,7 +20,7 @@ public class StudentState_Attack : StudentStateBase
         }
         // Cooldown varies by ±15%, so attackSpeed 2 gives 1.7 to 2.3 seconds.
         unit.AttackCool = unit.weapon.attackSpeed * Random.Range(0.85f, 1.15f);
-        attackTime = Tool.GetAnimStateLenght(unit.anim, "Attack");
+        attackTime = Tool.GetAnimStateLength(unit.anim, "Attack");
         // A building target takes priority over units.
         target = unit.targetBuild;
         if (!target)

@@ -77,7 +77,7 @@ public static class Tool
         target.sharedMesh = part.sharedMesh;
         target.sharedMaterials = part.sharedMaterials;
     }
-    public static float GetAnimStateLenght(this Animator anim, string name)
+    public static float GetAnimStateLength(this Animator anim, string name)
     {
         return anim.runtimeAnimatorController.animationClips.FirstOrDefault(clip => clip.name == name)?.length ?? 0;
     }

@@ -10,7 +10,7 @@ public class UpdateWnd : WindowRoot<UpdateWnd>
         for (int i = 0; i < ButtonGroup.childCount; i++)
         {
             int index =i;
-            WndRootTool.SetCilck(ButtonGroup.GetChild(i), () => { Click(index); });
+            WndRootTool.SetClick(ButtonGroup.GetChild(i), () => { Click(index); });
         }
     }
 

@@ -75,7 +75,7 @@ public class WindowRoot<T> : Singleton<T>, Wnd where T : WindowRoot<T>
     {
         foreach (var item in Jump)
         {
-            WndRootTool.SetCilck(item.button, () => {
+            WndRootTool.SetClick(item.button, () => {
 
                 item.window.GetComponent<Wnd>().SetWndState(item.state);
             });

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// </summary>
 public static class WndRootTool
 {
-    public static void SetCilck(Transform trans, Action action) => trans.GetComponent<Button>().onClick.AddListener(action.Invoke);
+    public static void SetClick(Transform trans, Action action) => trans.GetComponent<Button>().onClick.AddListener(action.Invoke);
 
     public static void SetText(Transform trans, string text) => trans.GetComponent<Text>().text = text;
 

@@ -160,11 +160,11 @@ namespace BaseLibrary
         /// 是否循环
         /// </summary>
         /// <param name="index">索引</param>
-        /// <param name="stste">循环状态</param>
-        public static void SetLoop(int index, bool stste)
+        /// <param name="state">循环状态</param>
+        public static void SetLoop(int index, bool state)
         {
             // The index must fall within the 20-source pool.
-            Instance.auds[index].loop = stste;
+            Instance.auds[index].loop = state;
         }
         /// <summary>
         /// 播放背景乐
