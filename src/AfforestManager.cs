@@ -232,10 +232,10 @@ public class AfforestManager : Singleton<AfforestManager>, Archives
         }
 
         #region 学校区刷新
-        int psinX = WS2AFS(BattleManager.Cfg.townVect) - 2;
-        for (int XX = psinX; XX <= psinX + 4; XX++)
+        int townIndex = WS2AFS(BattleManager.Cfg.townVect) - 2;
+        for (int i = townIndex; i <= townIndex + 4; i++)
         {
-            Set(true, XX, new Color(0, 0.99f, 0), AfforestType.Desert, false);
+            Set(true, i, new Color(0, 0.99f, 0), AfforestType.Desert, false);
         }
         #endregion
 

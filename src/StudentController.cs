@@ -252,11 +252,11 @@ public class StudentController : UnitController
         {
             if (hp > 0)
             {
-                int distance = 1;
+                int damage = 1;
                 if (origin.weapon)
-                    distance = origin.weapon.damage;
-                if (hp >= distance)
-                    hp -= distance;
+                    damage = origin.weapon.damage;
+                if (hp >= damage)
+                    hp -= damage;
                 else
                     hp = 0;
             }
