@@ -21,7 +21,7 @@ public class AfforestManager : Singleton<AfforestManager>, Archives
                 targetType = value;
                 if (renderers != null)
                     Tool.StartSetMat(renderers)
-                     .Set(new string[] { "_MainTex", "_BlendTex" }, new Sprite[] { Singleton<AfforestManager>.Instance.GetSprite(nowtype), Singleton<AfforestManager>.Instance.GetSprite(targetType) })
+                     .Set(new string[] { "_MainTex", "_BlendTex" }, new Sprite[] { Instance.GetSprite(nowtype), Instance.GetSprite(targetType) })
                      .End();
                 Add();
             }
@@ -37,7 +37,7 @@ public class AfforestManager : Singleton<AfforestManager>, Archives
                 nowtype = value;
                 if (renderers != null)
                     Tool.StartSetMat(renderers)
-                     .Set(new string[] { "_MainTex", "_BlendTex" }, new Sprite[] { Singleton<AfforestManager>.Instance.GetSprite(nowtype), Singleton<AfforestManager>.Instance.GetSprite(targetType) })
+                     .Set(new string[] { "_MainTex", "_BlendTex" }, new Sprite[] { Instance.GetSprite(nowtype), Instance.GetSprite(targetType) })
                      .End();
                 Add();
             }
@@ -121,13 +121,13 @@ public class AfforestManager : Singleton<AfforestManager>, Archives
 
         for (int i = -15; i < BattleManager.MapSize + 15; i += 5)
         {
-            GameObject go = Instantiate(ground, new(i, 0.5f, 0), quaternion, Singleton<BattleManager>.Instance.groundRoot);
+            GameObject go = Instantiate(ground, new(i, 0.5f, 0), quaternion, BattleManager.Instance.groundRoot);
             go.name = "GroundPlane - " + WS2AFS(i);
 
             afforestList[WS2AFS(i)].Refresh(Tool.GetRendererGroup(go.transform));
         }
         DestroyImmediate(ground);
-        BaseLibrary.GameRootBase<GameRoot>.CreateTimer(UpdateForest, 0.1f, 1, null);
+        GameRoot.CreateTimer(UpdateForest, 0.1f, 1);
         BattleManager.LogicalTick += UpdateAfforest;
     }
     #endregion
@@ -159,7 +159,7 @@ public class AfforestManager : Singleton<AfforestManager>, Archives
 
         for (int i = -15; i < BattleManager.MapSize + 15; i += 5)
         {
-            GameObject go = Instantiate(ground, new(i, 0.5f, 0), quaternion, Singleton<BattleManager>.Instance.groundRoot);
+            GameObject go = Instantiate(ground, new(i, 0.5f, 0), quaternion, BattleManager.Instance.groundRoot);
             go.name = "GroundPlane - " + WS2AFS(i);
 
             afforestList[WS2AFS(i)] = new Afforest { renderers = Tool.GetRendererGroup(go.transform) };
@@ -182,7 +182,7 @@ public class AfforestManager : Singleton<AfforestManager>, Archives
             plain.Add(new(BattleManager.Cfg.townVect + 16, forest[1].x));
         }
 
-        int num = UnityEngine.Random.Range(BattleManager.Cfg.gladeMin, BattleManager.Cfg.gladeMax + Mathf.Min(Singleton<BattleManager>.Instance.gameWeek / 2, 2) + 1);
+        int num = UnityEngine.Random.Range(BattleManager.Cfg.gladeMin, BattleManager.Cfg.gladeMax + Mathf.Min(BattleManager.Instance.gameWeek / 2, 2) + 1);
         int fuse = 0;
         while ((fuse < 30 && plain.Count < num) ||
             forest.FindIndex(item => item.y - item.x > 40) != -1)
@@ -218,13 +218,13 @@ public class AfforestManager : Singleton<AfforestManager>, Archives
         {
             for (float x = item.x; x < item.y; x += UnityEngine.Random.Range(0.5f, 1f))
             {
-                BattleManager.CreatBuilding(Tool.RandomTake(tree, true), x, 0, Singleton<BattleManager>.Instance.treeRoot, false);
+                BattleManager.CreatBuilding(Tool.RandomTake(tree, true), x, 0, BattleManager.Instance.treeRoot, false);
             }
         }
 
         foreach (var item in plain)
         {
-            BattleManager.CreatBuilding(nest.gameObject, item.x + (item.y - item.x) * UnityEngine.Random.Range(0.2f, 0.8f), -2, Singleton<BattleManager>.Instance.buildRoot, false);
+            BattleManager.CreatBuilding(nest.gameObject, item.x + (item.y - item.x) * UnityEngine.Random.Range(0.2f, 0.8f), -2, BattleManager.Instance.buildRoot, false);
             for (int i = WS2AFS(item.x); i < WS2AFS(item.y); i++)
             {
                 Set(true, i, new Color(0, 0.99f, 0), AfforestType.Desert, false);
@@ -254,7 +254,7 @@ public class AfforestManager : Singleton<AfforestManager>, Archives
         #region 其他区域创建学校
         List<float> allSchoolPosX = new();
         NestBuild nb = ResManager.LoadRes<NestBuild>("Prefab/Build/OtherScool_0");
-        int otherScoolNum = UnityEngine.Random.Range(BattleManager.Cfg.villageMin, BattleManager.Cfg.villageMax - Mathf.Min(Singleton<BattleManager>.Instance.gameWeek / 3, 1) + 1);
+        int otherScoolNum = UnityEngine.Random.Range(BattleManager.Cfg.villageMin, BattleManager.Cfg.villageMax - Mathf.Min(BattleManager.Instance.gameWeek / 3, 1) + 1);
         List<Vector2> usableForest = new();
         foreach (var item in forest) //复制
         {
@@ -272,7 +272,7 @@ public class AfforestManager : Singleton<AfforestManager>, Archives
 
             if (schoolX != 0)
             {
-                BattleManager.CreatBuilding(nb.gameObject, schoolX, 0, Singleton<BattleManager>.Instance.buildRoot, true); //创建对应分校
+                BattleManager.CreatBuilding(nb.gameObject, schoolX, 0, BattleManager.Instance.buildRoot, true); //创建对应分校
                 Debug.LogWarning($"{i}: 在{usableForest[elementNum]}上的{schoolX}创建分校剩余可选项数量{usableForest.Count - 1}");
 
                 usableForest.RemoveAt(elementNum); //如果创建成功，就把元素从数组中移除，如果创建失败则继续
@@ -309,7 +309,7 @@ public class AfforestManager : Singleton<AfforestManager>, Archives
             float schoolX = BattleManager.FindSpaceF(new((usableForest[elementNum].y + usableForest[elementNum].x) / 2, 0, 0), (usableForest[elementNum].y - usableForest[elementNum].x) * 0.9f, 6);
             if (schoolX != 0 && allSchoolPosX.Find(item => Mathf.Abs(schoolX - item) < 10 - 0.2f * fuse) == 0)
             {
-                BattleManager.CreatBuilding(BattleManager.Cfg.enemySubBuild.gameObject, schoolX, 0, Singleton<BattleManager>.Instance.buildRoot, true); //创建对应哨站
+                BattleManager.CreatBuilding(BattleManager.Cfg.enemySubBuild.gameObject, schoolX, 0, BattleManager.Instance.buildRoot, true); //创建对应哨站
                 Debug.LogWarning($"{i}: 在{usableForest[elementNum]}上的{schoolX}创建哨站剩余可选项数量{usableForest.Count - 1}");
                 var value = usableForest[elementNum];
                 usableForest.RemoveAll(item => Mathf.Abs(item.x - value.x) < 1);
@@ -327,13 +327,13 @@ public class AfforestManager : Singleton<AfforestManager>, Archives
         }
         Debug.LogWarning("创建哨站共计循环次数" + fuse);
         bool dir = UnityEngine.Random.Range(0, 100) < 50;
-        BattleManager.CreatBuilding(BattleManager.Cfg.enemyMainBuild.gameObject, dir ? 0 : BattleManager.Cfg.mapSize, 0, Singleton<BattleManager>.Instance.buildRoot, true);
-        BattleManager.CreatBuilding(BattleManager.Cfg.enemySubBuild.gameObject, dir ? BattleManager.Cfg.mapSize : 0, 0, Singleton<BattleManager>.Instance.buildRoot, true);
+        BattleManager.CreatBuilding(BattleManager.Cfg.enemyMainBuild.gameObject, dir ? 0 : BattleManager.Cfg.mapSize, 0, BattleManager.Instance.buildRoot, true);
+        BattleManager.CreatBuilding(BattleManager.Cfg.enemySubBuild.gameObject, dir ? BattleManager.Cfg.mapSize : 0, 0, BattleManager.Instance.buildRoot, true);
         #endregion
 
         BattleManager.LogicalTick += UpdateAfforest;
 
-        Singleton<BattleManager>.Instance.CreatMapBuild();
+        BattleManager.Instance.CreatMapBuild();
         Debug.LogWarning("全部结束后森林数量" + forest.Count);
     }
     public void UpdateForest()
@@ -429,13 +429,13 @@ public class AfforestManager : Singleton<AfforestManager>, Archives
 
                 if (Get(i, out pro) == AfforestType.Desert && pro == 0 && nest && BattleManager.Builds.Find(item => item is NestBuild && Tool.LogicDis(posX, item.Pos) < 10) == null)
                 {
-                    BattleManager.CreatBuilding(nest.gameObject, posX + UnityEngine.Random.Range(-2f, 2f), 0, Singleton<BattleManager>.Instance.buildRoot, false);
+                    BattleManager.CreatBuilding(nest.gameObject, posX + UnityEngine.Random.Range(-2f, 2f), 0, BattleManager.Instance.buildRoot, false);
                 }
                 if (Get(i, out pro) == AfforestType.Desert && Get(i - 1) == AfforestType.Desert && Get(i + 1) == AfforestType.Desert && pro == 0 && forestFarm && !BattleManager.Builds.Find(item => (item is SchoolBuild && Tool.LogicDis(posX, item.Pos) < 8) || (item is ForestFarmBuild && Tool.LogicDis(posX, item.Pos) < 12.5f)) && BattleManager.IsSafetyZone(posX))
                 {
                     float rand = BattleManager.FindSpaceF(new(posX, 0, 0), 5, 8);
                     if (rand != 0)
-                        BattleManager.CreatBuilding(forestFarm.gameObject, rand, 0, Singleton<BattleManager>.Instance.buildRoot, true);
+                        BattleManager.CreatBuilding(forestFarm.gameObject, rand, 0, BattleManager.Instance.buildRoot, true);
                 }
             }
         }
@@ -488,21 +488,21 @@ public class AfforestManager : Singleton<AfforestManager>, Archives
     }
     public static float CameraAfforestScale()
     {
-        if (Singleton<AfforestManager>.Instance.afforestList == null) return 0;
-        if (Singleton<CameraManager>.Instance.leftVector == 0) return 0;
+        if (Instance.afforestList == null) return 0;
+        if (CameraManager.Instance.leftVector == 0) return 0;
 
-        float startX = Singleton<CameraManager>.Instance.leftVector;
-        float rightX = 2 * Singleton<CameraManager>.Instance.transform.position.x - startX;
+        float startX = CameraManager.Instance.leftVector;
+        float rightX = 2 * CameraManager.Instance.transform.position.x - startX;
         float fuse = 0;
         for (int i = WS2AFS(startX); i < WS2AFS(rightX); i++)
         {
-            if (Singleton<AfforestManager>.Instance.afforestList[i].Type >= AfforestType.Grass)
+            if (Instance.afforestList[i].Type >= AfforestType.Grass)
             {
                 fuse++;
             }
-            else if (Singleton<AfforestManager>.Instance.afforestList[i].TargetType == AfforestType.Grass)
+            else if (Instance.afforestList[i].TargetType == AfforestType.Grass)
             {
-                fuse += Singleton<AfforestManager>.Instance.afforestList[i].Value;
+                fuse += Instance.afforestList[i].Value;
             }
         }
         return fuse / (WS2AFS(rightX) - WS2AFS(startX) + 0f);
@@ -559,14 +559,14 @@ public class AfforestManager : Singleton<AfforestManager>, Archives
     public static float Degree()
     {
         int num = 0;
-        for (int i = 0; i < Singleton<AfforestManager>.Instance.afforestList.Length; i++)
+        for (int i = 0; i < Instance.afforestList.Length; i++)
         {
-            if (Singleton<AfforestManager>.Instance.afforestList[i].Value == 0 && Singleton<AfforestManager>.Instance.afforestList[i].Type == AfforestType.Grass)
+            if (Instance.afforestList[i].Value == 0 && Instance.afforestList[i].Type == AfforestType.Grass)
             {
                 num++;
             }
         }
-        return num / (Singleton<AfforestManager>.Instance.afforestList.Length + 0f);
+        return num / (Instance.afforestList.Length + 0f);
     }
     void OnDrawGizmosSelected()
     {

@@ -82,7 +82,7 @@ public class AlterBuild : BuildBase
         switch (level)
         {
             case 5:
-                if (AfforestManager.Degree() > 0.8f && BattleManager.BarrackBuilds.Count <= 2 && Singleton<BattleManager>.Instance.waitStudent.Count == 0)
+                if (AfforestManager.Degree() > 0.8f && BattleManager.BarrackBuilds.Count <= 2 && BattleManager.Instance.waitStudent.Count == 0)
                 {
                     EndWnd.Finish(GameEnd.Flawless);
                 }

@@ -16,7 +16,7 @@ public class BarrackBuild : BuildBase
     protected override void Init()
     {
         base.Init();
-        empowerment = Singleton<BattleManager>.Instance.dayTime;
+        empowerment = BattleManager.Instance.dayTime;
         hitCool = 6;
         if (Patrol == null)
         {
@@ -41,10 +41,10 @@ public class BarrackBuild : BuildBase
         else if (BattleManager.Students.Find(unit => unit.Worker != WorkType.Wander && unit.CollisionDis(this) < 4)
         || BattleManager.Player.CollisionDis(this) < 1)
         {
-            empowerment = Singleton<BattleManager>.Instance.dayTime;
+            empowerment = BattleManager.Instance.dayTime;
             AudioManager.PlayRes("Effect/SE_Alarm_02", true, -1, 1f, 1f, Pos);
 
-            GameRoot.CreateTimer(() => { if (this) Singleton<BattleManager>.Instance.CreateUnit(Patrol.RandomTake(), Pos.x); }, 2);
+            GameRoot.CreateTimer(() => { if (this) BattleManager.Instance.CreateUnit(Patrol.RandomTake(), Pos.x); }, 2);
         }
         hitCool -= Time.deltaTime;
     }
@@ -52,10 +52,10 @@ public class BarrackBuild : BuildBase
     {
         AudioManager.PlayRes("Build_Ruin");
         //停止警报声
-        Singleton<CreditorController>.Instance.gameObject.SetActive(false);
+        CreditorController.Instance.gameObject.SetActive(false);
         //标旗失效
         Flags[Tool.IsLeft(Pos.x) ? 0 : 1].Battle = false;
-        BattleManager.DayTroops += Singleton<BattleManager>.Instance.day;
+        BattleManager.DayTroops += BattleManager.Instance.day;
         //最后一个兵营则敌人停止进攻
         if (BattleManager.Builds.FindAll(item => item is BarrackBuild && item != this).Count == 0 || Cfg.level == 1)
         {
@@ -64,11 +64,11 @@ public class BarrackBuild : BuildBase
         else
         {
             //敌人兵营生成中止
-            Singleton<BattleManager>.Instance.retaliate = true;
+            BattleManager.Instance.retaliate = true;
             BattleManager.NightType = NightType.Red;
             if (!BattleManager.IsSafetyTime)
             {
-                Singleton<BattleManager>.Instance.CreateEnemyWave();
+                BattleManager.Instance.CreateEnemyWave();
             }
         }
         BattleManager.BarrackBuilds.Remove(this);
@@ -96,7 +96,7 @@ public class BarrackBuild : BuildBase
 
             for (int i = 0, r = Random.Range(2, 5); i < r; i++)
             {
-                GameRoot.CreateTimer(() => { Singleton<BattleManager>.Instance.CreateUnit(Patrol.RandomTake(), Pos.x).hp *= 6; }, 2f + i * 0.3f);
+                GameRoot.CreateTimer(() => { BattleManager.Instance.CreateUnit(Patrol.RandomTake(), Pos.x).hp *= 6; }, 2f + i * 0.3f);
             }
         }
         else hitCool -= 0.5f;

@@ -101,7 +101,7 @@ public class BattleManager : Singleton<BattleManager>, Archives
         GameObject go = new GameObject("BattleManager");
         go.AddComponent<BattleManager>().cfg = cfg;
         go.AddComponent<AfforestManager>();
-        WindowRoot<PEInputWnd>.WndState(true);
+        PEInputWnd.WndState(true);
     }
 
     public void Save(ArchivesData_SO data_SO)
@@ -339,7 +339,7 @@ public class BattleManager : Singleton<BattleManager>, Archives
     void Update()
     {
         if (EndWnd.start) return;
-        if (WindowRoot<FrontWnd>.State) return;
+        if (FrontWnd.State) return;
         if ((time += Time.deltaTime) % 0.1f < Time.deltaTime)
         {
             LogicalTick?.Invoke();

@@ -103,7 +103,7 @@ public class BuildBase : BaseMono
         canOperate = !Cfg.HasFlag(BuildFlag.UnableOperate);
         if (Cfg.HasFlag(BuildFlag.CreatLamp))
         {
-            BattleManager.CreatBuilding(ResManager.LoadObjects<GameObject>("Prefab/Build/StreetLamp").RandomTake(), this.transform.position.x + (Random.Range(0, 2) * 2 - 1) * Random.Range(width, width + 1), -7.5f, Singleton<BattleManager>.Instance.backGroundRoot, false);
+            BattleManager.CreatBuilding(ResManager.LoadObjects<GameObject>("Prefab/Build/StreetLamp").RandomTake(), this.transform.position.x + (Random.Range(0, 2) * 2 - 1) * Random.Range(width, width + 1), -7.5f, BattleManager.Instance.backGroundRoot, false);
         }
         if (Cfg.HasFlag(BuildFlag.ClearFoundation))
         {
@@ -183,7 +183,7 @@ public class BuildBase : BaseMono
     }
     protected virtual void OnDestroy()
     {
-        if (Singleton<BattleManager>.Instance == null)
+        if (BattleManager.Instance == null)
         {
             return;
         }
@@ -423,7 +423,7 @@ public class BuildBase : BaseMono
         //创建建筑
         if (Cfg.ruins)
         {
-            BattleManager.CreatBuilding(Cfg.ruins.gameObject, Pos.x, 0, Singleton<BattleManager>.Instance.buildRoot, false);
+            BattleManager.CreatBuilding(Cfg.ruins.gameObject, Pos.x, 0, BattleManager.Instance.buildRoot, false);
         }
         EndWaitBuild();
         //销毁

@@ -41,13 +41,13 @@ public class CreditorController : Singleton<CreditorController>
     }
     private void OnEnable()
     {
-        if (Singleton<BattleManager>.Instance.day == 1)return;
+        if (BattleManager.Instance.day == 1)return;
 
         bool isLeft = Tool.IsLeft(transform.position.x);
         bornPos = transform.position.x;
         targetPos = BuildBase.Flags[isLeft? 0:1].Pos.x+(isLeft? 1:-1)* Random.Range(-2f, -4f);
-        departTime = Singleton<BattleManager>.Instance.dayTime - Mathf.Abs(targetPos - bornPos) / speed + 5;
-        returnTime = Singleton<BattleManager>.Instance.dayTime * 1.8f;
+        departTime = BattleManager.Instance.dayTime - Mathf.Abs(targetPos - bornPos) / speed + 5;
+        returnTime = BattleManager.Instance.dayTime * 1.8f;
         nextPos = -1;
         anim.Play("Rest");
     }
@@ -74,10 +74,10 @@ public class CreditorController : Singleton<CreditorController>
 
             box.Set();
 
-            if (Singleton<BattleManager>.Instance.day == 2)
+            if (BattleManager.Instance.day == 2)
             {
                 List<GuideController.GuideInfo> list = new List<GuideController.GuideInfo>();
-                list.Add(new GuideController.GuideInfo(transform.position.x, new int[] { },null, new int[] { 3 }, new string[] { "长按进行交互\n向凯撒还债" }, () => box.repay > 0||Singleton<BattleManager>.Instance.time > returnTime, guide =>
+                list.Add(new GuideController.GuideInfo(transform.position.x, new int[] { },null, new int[] { 3 }, new string[] { "长按进行交互\n向凯撒还债" }, () => box.repay > 0||BattleManager.Instance.time > returnTime, guide =>
                 {
 
                     Prop_Pyroxene.Creat(guide.transform.position + Vector3.up, box.debt, true, true);
@@ -86,13 +86,13 @@ public class CreditorController : Singleton<CreditorController>
                 GuideController.SetGuide(list);
             }
         }
-        if (nextPos == -1 && Singleton<BattleManager>.Instance.time >= departTime)
+        if (nextPos == -1 && BattleManager.Instance.time >= departTime)
         {
             nextPos = targetPos;
             anim.Play("Move");
             return;
         }
-        if (nextPos == -2 && Singleton<BattleManager>.Instance.time >= returnTime)
+        if (nextPos == -2 && BattleManager.Instance.time >= returnTime)
         {
             AudioManager.PlayRes("Effect/UI_Pad_Close", true, -1, 0.5f, 1, transform.position);
             CompletePayment();

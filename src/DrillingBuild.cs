@@ -19,7 +19,7 @@ public class DrillingBuild : BuildBase
             canOperate = false;
             if (!ArchivesData_SO.isLoad)
             {
-                Singleton<AfforestManager>.Instance.Set(false, Pos.x, new Color(0, 0.01f, 0), AfforestType.Wreckage, true);
+                AfforestManager.Instance.Set(false, Pos.x, new Color(0, 0.01f, 0), AfforestType.Wreckage, true);
             }
         }
     }

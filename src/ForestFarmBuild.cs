@@ -27,12 +27,12 @@ public class ForestFarmBuild : BuildBase
         canOperate = false;
         GameRoot.CreateTimer(Harvest, time);
         //树木变换
-        Singleton<AfforestManager>.Instance.Set(true, Pos.x, new Color(0, 0.01f, 0), AfforestType.Grass, true);
+        AfforestManager.Instance.Set(true, Pos.x, new Color(0, 0.01f, 0), AfforestType.Grass, true);
         //初始化树木
         for (int i = 0, length = UnityEngine.Random.Range(2, 4); i < length; i++)
         {
             GameRoot.CreateTimer(() => list.Add(BattleManager.CreatBuilding(path.RandomTake(), Pos.x
-                + UnityEngine.Random.Range(width / -2, width / 2), 0, Singleton<BattleManager>.Instance.treeRoot).GetComponent<TreeBuild>()), i);
+                + UnityEngine.Random.Range(width / -2, width / 2), 0, BattleManager.Instance.treeRoot).GetComponent<TreeBuild>()), i);
         }
 
         //隐藏标志
@@ -52,7 +52,7 @@ public class ForestFarmBuild : BuildBase
             return;
         }
         list.Add(BattleManager.CreatBuilding(path.RandomTake(), Pos.x + UnityEngine.Random.Range(width / -2, width / 2), 0,
-            Singleton<BattleManager>.Instance.treeRoot).GetComponent<TreeBuild>());
+            BattleManager.Instance.treeRoot).GetComponent<TreeBuild>());
         if (list.Count > 6)
         {
             for (int i = 0, length = UnityEngine.Random.Range(0, 3); i < length; i++)

@@ -7,7 +7,7 @@ public class GalleryWnd : WindowRoot<GalleryWnd>
 
     protected override void FirstInitWnd()
     {
-        WndRootTool.SetClick(toFront, () => { WindowRoot<FrontWnd>.WndState(); WndState(false); });
+        WndRootTool.SetClick(toFront, () => { FrontWnd.WndState(); WndState(false); });
     }
 
     protected override void InitWnd()

@@ -50,8 +50,8 @@ public class GuideController : Singleton<GuideController>
         if (Instance.list.Count == 0)
             AudioManager.PlayRes("Effect/SE_Wind_01", true, -1, 0.5f, 0f, default(Vector3));
         Instance.list.AddRange(info);
-        if(!WindowRoot<SelectWnd>.State)
-            WindowRoot<GuideWnd>.WndState(true);
+        if(!SelectWnd.State)
+            GuideWnd.WndState(true);
         Instance.nowGuide = Instance.list[0];
         GuideWnd.SetVis(Instance.nowGuide.startVis, Instance.nowGuide.startText);
         Instance.gameObject.SetActive(true);
@@ -88,7 +88,7 @@ public class GuideController : Singleton<GuideController>
         }
         else
         {
-            WindowRoot<GuideWnd>.WndState(false);
+            GuideWnd.WndState(false);
             gameObject.SetActive(false);
         }
     }

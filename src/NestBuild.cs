@@ -46,10 +46,10 @@ public class NestBuild : BuildBase
         {
             GameRoot.CreateTimer(() =>
             {
-                list.Add(Singleton<BattleManager>.Instance.CreateUnit(Tool.RandomTake(produce, total, out _), Pos.x + UnityEngine.Random.Range(-3, 3)));
+                list.Add(BattleManager.Instance.CreateUnit(Tool.RandomTake(produce, total, out _), Pos.x + UnityEngine.Random.Range(-3, 3)));
             }, 0.2f, 1);
         }
-        AfforestType afforest = Singleton<AfforestManager>.Instance.Get(Pos.x);
+        AfforestType afforest = AfforestManager.Instance.Get(Pos.x);
         GameRoot.CreateTimer(Harvest, (afforest == meetAfforest ? 1 : 2) * UnityEngine.Random.Range(capacity.x, capacity.y), 1);
     }
     private void AnyInit(BuildBase build)

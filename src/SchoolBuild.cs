@@ -17,7 +17,7 @@ public class SchoolBuild : NestBuild
                         Vector2 left = BattleManager.FindSpaceV(new Vector3(transform.position.x - 13f, 0, 0), 16f, 8f, true, false);
                         Vector2 right = BattleManager.FindSpaceV(new Vector3(transform.position.x + 13f, 0, 0), 16f, 8f, true, false);
                         Vector2 mark = (left.y - left.x - (right.y - right.x) > 0) ? left : right;
-                        BattleManager.CreatBuilding(ResManager.LoadRes<GameObject>("Prefab/Build/RoadSign"), Random.Range(mark.x, mark.y), 0, Singleton<BattleManager>.Instance.buildRoot);
+                        BattleManager.CreatBuilding(ResManager.LoadRes<GameObject>("Prefab/Build/RoadSign"), Random.Range(mark.x, mark.y), 0, BattleManager.Instance.buildRoot);
                         SelectWnd.Creat(new Sprite[] { ResManager.LoadSprite("Shop_Hunter"), ResManager.LoadSprite("Shop_Engineer") }, (re) =>
                         {
                             string type = "";
@@ -32,16 +32,16 @@ public class SchoolBuild : NestBuild
                                 default:
                                     break;
                             }
-                            BattleManager.CreatBuilding(ResManager.LoadRes<GameObject>("Prefab/Build/Shop/Shop_" + type), Pos.x + (Tool.IsLeft(Pos.x) ? 3 : -3), 0, Singleton<BattleManager>.Instance.buildRoot);
+                            BattleManager.CreatBuilding(ResManager.LoadRes<GameObject>("Prefab/Build/Shop/Shop_" + type), Pos.x + (Tool.IsLeft(Pos.x) ? 3 : -3), 0, BattleManager.Instance.buildRoot);
                         });
                         //如果缺少墙则创建墙
                         if (!BattleManager.Builds.Find((item) => item is WallBuild && Tool.LogicDis(item, Pos.x + (Tool.IsLeft(Pos.x) ? -5 : 5)) < 2))
                         {
                             GameObject wallPath = Tool.RandomTake(ResManager.LoadObjects<GameObject>("Prefab/Build/Wall_Base"));
-                            GameObject wall = BattleManager.CreatBuilding(wallPath, BattleManager.FindSpaceF(Pos + Vector3.right * (Tool.IsLeft(Pos.x) ? -5f : 5f), 3f, 1, true, false), 0, Singleton<BattleManager>.Instance.buildRoot, false);
+                            GameObject wall = BattleManager.CreatBuilding(wallPath, BattleManager.FindSpaceF(Pos + Vector3.right * (Tool.IsLeft(Pos.x) ? -5f : 5f), 3f, 1, true, false), 0, BattleManager.Instance.buildRoot, false);
                             wall.GetComponent<BuildBase>().Handle();
                         }
-                        Singleton<AfforestManager>.Instance.Set(true, Pos.x, new Color(0, 0.01f, 0), AfforestType.Grass);
+                        AfforestManager.Instance.Set(true, Pos.x, new Color(0, 0.01f, 0), AfforestType.Grass);
                         if (BattleManager.Builds.Find((build) => build is SchoolBuild && build.Cfg.level.In(2, 6)))
                             if (!BattleManager.Builds.Find((build) => build is ShopBuild && build.Cfg.ID == 14))
                                 CreateTraderBuild();
@@ -70,10 +70,10 @@ public class SchoolBuild : NestBuild
                                 default:
                                     break;
                             }
-                            BattleManager.CreatBuilding(ResManager.LoadRes<GameObject>("Prefab/Build/Shop/Shop_" + type), Pos.x + (Tool.IsLeft(Pos.x) ? -3 : 3), 0, Singleton<BattleManager>.Instance.buildRoot);
+                            BattleManager.CreatBuilding(ResManager.LoadRes<GameObject>("Prefab/Build/Shop/Shop_" + type), Pos.x + (Tool.IsLeft(Pos.x) ? -3 : 3), 0, BattleManager.Instance.buildRoot);
                         });
-                        Singleton<AfforestManager>.Instance.Set(true, Pos.x + 5f, new Color(0.01f, 0, 0), AfforestType.Grass);
-                        Singleton<AfforestManager>.Instance.Set(true, Pos.x - 5f, new Color(0, 0, 0.01f), AfforestType.Grass);
+                        AfforestManager.Instance.Set(true, Pos.x + 5f, new Color(0.01f, 0, 0), AfforestType.Grass);
+                        AfforestManager.Instance.Set(true, Pos.x - 5f, new Color(0, 0, 0.01f), AfforestType.Grass);
                         break;
                     }
                 case 1:
@@ -81,9 +81,9 @@ public class SchoolBuild : NestBuild
                         BattleManager.CreatBuilding(12, transform.position.x + 7, 0, null);
                         BattleManager.CreatBuilding(13, transform.position.x - 7, 0, null);
 
-                        Singleton<AfforestManager>.Instance.Set(true, Pos.x, new Color(0, 0.01f, 0), AfforestType.Grass);
-                        Singleton<AfforestManager>.Instance.Set(true, Pos.x + 10f, new Color(0, 0, 0), AfforestType.Desert, false);
-                        Singleton<AfforestManager>.Instance.Set(true, Pos.x - 10f, new Color(0, 0, 0), AfforestType.Desert, false);
+                        AfforestManager.Instance.Set(true, Pos.x, new Color(0, 0.01f, 0), AfforestType.Grass);
+                        AfforestManager.Instance.Set(true, Pos.x + 10f, new Color(0, 0, 0), AfforestType.Desert, false);
+                        AfforestManager.Instance.Set(true, Pos.x - 10f, new Color(0, 0, 0), AfforestType.Desert, false);
                         var list = BattleManager.Builds.FindAll((build) => 
                         {
                             return Tool.LogicDis(Pos, build) < 14 && build is WallBuild && build.Cfg.level == 0;
@@ -96,8 +96,8 @@ public class SchoolBuild : NestBuild
                     }
                 case 2:
                     {
-                        Singleton<AfforestManager>.Instance.Set(true, Pos.x + 5f, new Color(0.01f, 0, 0), AfforestType.Grass);
-                        Singleton<AfforestManager>.Instance.Set(true, Pos.x - 5f, new Color(0, 0, 0.01f), AfforestType.Grass);
+                        AfforestManager.Instance.Set(true, Pos.x + 5f, new Color(0.01f, 0, 0), AfforestType.Grass);
+                        AfforestManager.Instance.Set(true, Pos.x - 5f, new Color(0, 0, 0.01f), AfforestType.Grass);
                         Vector2 left = BattleManager.FindSpaceV(new Vector3(BattleManager.TownVector - 17, 0, 0), 6, 4, true, false);
                         Vector2 right = BattleManager.FindSpaceV(new Vector3(BattleManager.TownVector + 17, 0, 0), 6, 4, true, false);
                         Vector2 create = (left.y - left.x - (right.y - right.x) > 0) ? left : right;
@@ -115,8 +115,8 @@ public class SchoolBuild : NestBuild
                     {
                         if (BattleManager.Builds.Find((build) => build is SchoolBuild && (build.Cfg.level == 10)))
                             CreateTraderBuild();
-                        Singleton<AfforestManager>.Instance.Set(true, Pos.x + 10f, new Color(0.01f, 0, 0), AfforestType.Grass);
-                        Singleton<AfforestManager>.Instance.Set(true, Pos.x - 10f, new Color(0, 0, 0.01f), AfforestType.Grass);
+                        AfforestManager.Instance.Set(true, Pos.x + 10f, new Color(0.01f, 0, 0), AfforestType.Grass);
+                        AfforestManager.Instance.Set(true, Pos.x - 10f, new Color(0, 0, 0.01f), AfforestType.Grass);
                         var list = BattleManager.Builds.FindAll((build) => 
                         { 
                             return Tool.LogicDis(Pos, build) < 14 && (build is WallBuild || build is TowerBuild) && build.Cfg.level == 1;

@@ -17,12 +17,12 @@ public class SelectWnd : WindowRoot<SelectWnd>
     protected override void InitWnd()
     {
         GameRoot.GameState = WindowState.Select;
-        if(WindowRoot<GuideWnd>.State) WindowRoot<GuideWnd>.WndState(false);
+        if(GuideWnd.State) GuideWnd.WndState(false);
     }
     protected override void UnInitWnd()
     {
         GameRoot.GameState = WindowState.Game;
-        if (GuideController.HaveGuide) WindowRoot<GuideWnd>.WndState(true);
+        if (GuideController.HaveGuide) GuideWnd.WndState(true);
     }
     private bool itemState(int index)
     {

@@ -46,7 +46,7 @@ public class TrainBuild : BuildBase
     {
         if(!debus)
             AudioManager.PlayRes("Effect/UI_Rank_ST_01", true, -1, 0.5f);
-        BattleManager.Player.transform.parent = Singleton<BattleManager>.Instance.studentRoot;
+        BattleManager.Player.transform.parent = BattleManager.Instance.studentRoot;
         BattleManager.Player.Pos = new Vector3(BattleManager.Player.Pos.x, 1.5f, 2);
         
     }

@@ -70,7 +70,7 @@ public class TrainStationBuild : BuildBase
         }
         if(now < count)
         {
-            GameObject line = BattleManager.CreatBuilding(ResManager.LoadRes<GameObject>("Prefab/Build/Rail"), Pos.x + 2, -1, Singleton<BattleManager>.Instance.buildRoot, false);
+            GameObject line = BattleManager.CreatBuilding(ResManager.LoadRes<GameObject>("Prefab/Build/Rail"), Pos.x + 2, -1, BattleManager.Instance.buildRoot, false);
             props.Add(line.GetComponent<BuildBase>());
             line.GetComponent<BuildBase>().Pos += (0.3f * props.Count + 1) * Vector3.up;
             now++;
@@ -108,7 +108,7 @@ public class TrainStationBuild : BuildBase
             if(props.Contains(build) && props.Find((item) => item.mark != null) == null)
             {
                 AudioManager.PlayRes("Effect/UI_Gacha_Normal_05");
-                BattleManager.CreatBuilding(ResManager.LoadRes<GameObject>("Prefab/Build/Train"), Pos.x, 0, Singleton<BattleManager>.Instance.buildRoot).GetComponent<TrainBuild>().vector = new Vector3[2] { Pos, markRoot.position };
+                BattleManager.CreatBuilding(ResManager.LoadRes<GameObject>("Prefab/Build/Train"), Pos.x, 0, BattleManager.Instance.buildRoot).GetComponent<TrainBuild>().vector = new Vector3[2] { Pos, markRoot.position };
                 markRoot.gameObject.SetActive(false);
             }
         }
@@ -124,7 +124,7 @@ public class TrainStationBuild : BuildBase
             resMeet = 2;
             now = 5;
             GameRoot.CreateTimer(() => {
-                BuildBase build = BattleManager.CreatBuilding(BuildCfg.Get(54).gameObject, Pos.x + 2, -1, Singleton<BattleManager>.Instance.buildRoot, false).GetComponent<BuildBase>();
+                BuildBase build = BattleManager.CreatBuilding(BuildCfg.Get(54).gameObject, Pos.x + 2, -1, BattleManager.Instance.buildRoot, false).GetComponent<BuildBase>();
                 props.Add(build);
                 build.Pos += 2 * Vector3.up;
             }, 1, 5);
