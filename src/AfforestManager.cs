@@ -119,7 +119,7 @@ public class AfforestManager : Singleton<AfforestManager>, Archives
         afforestList = new Afforest[data_SO.afforestList.Length];
         Array.Copy(data_SO.afforestList, afforestList, data_SO.afforestList.Length);
 
-        for (int i = -15; i < BattleManager.MapSize + 15; i += 5)
+        for (int i = -15; i < BattleManager.MapSize + 15; i += grid)
         {
             GameObject go = Instantiate(ground, new(i, 0.5f, 0), quaternion, BattleManager.Instance.groundRoot);
             go.name = "GroundPlane - " + WS2AFS(i);
@@ -157,7 +157,7 @@ public class AfforestManager : Singleton<AfforestManager>, Archives
         GameObject ground = ResManager.LoadPrefab("Prefab/Map/GroundPlane");
         ground.GetComponent<MeshRenderer>().material = BattleManager.Cfg.grid;
 
-        for (int i = -15; i < BattleManager.MapSize + 15; i += 5)
+        for (int i = -15; i < BattleManager.MapSize + 15; i += grid)
         {
             GameObject go = Instantiate(ground, new(i, 0.5f, 0), quaternion, BattleManager.Instance.groundRoot);
             go.name = "GroundPlane - " + WS2AFS(i);
