@@ -493,19 +493,19 @@ public class AfforestManager : Singleton<AfforestManager>, Archives
 
         float startX = CameraManager.Instance.leftVector;
         float rightX = 2 * CameraManager.Instance.transform.position.x - startX;
-        float fuse = 0;
+        float green = 0;
         for (int i = WS2AFS(startX); i < WS2AFS(rightX); i++)
         {
             if (Instance.afforestList[i].Type >= AfforestType.Grass)
             {
-                fuse++;
+                green++;
             }
             else if (Instance.afforestList[i].TargetType == AfforestType.Grass)
             {
-                fuse += Instance.afforestList[i].Value;
+                green += Instance.afforestList[i].Value;
             }
         }
-        return fuse / (WS2AFS(rightX) - WS2AFS(startX) + 0f);
+        return green / (WS2AFS(rightX) - WS2AFS(startX) + 0f);
     }
     public AfforestType Get(int index, out float value)
     {

@@ -17,16 +17,16 @@ public partial class BoxManager : Singleton<BoxManager>, Archives
         meetFrameRoot.position = new Vector3(pos.x, 3.2f, 1);
 
         int size = len > 5 ? 2 : 1;
-        int Len = Mathf.CeilToInt(len / (size + 0f));
+        int perRow = Mathf.CeilToInt(len / (size + 0f));
         float mid = (len - 1) / size / 2f;
         for (int i = 0, count = meetFrameRoot.childCount; i < count; i++)
         {
             var meet = meetFrameRoot.GetChild(i);
-            var x = i % Len;
+            var x = i % perRow;
             if (i < len)
             {
                 WndRootTool.SetActive(meet, true);
-                meet.localPosition = new Vector3((x - mid) * 0.7f, -0.7f * (i / Len - size) - 0.1f * Mathf.Abs(x - mid), 0);
+                meet.localPosition = new Vector3((x - mid) * 0.7f, -0.7f * (i / perRow - size) - 0.1f * Mathf.Abs(x - mid), 0);
             }
             else
                 WndRootTool.SetActive(meet, false);

@@ -375,9 +375,9 @@ public class BuildBase : BaseMono
         }
         if (Cfg.treesAllowed >= 0)
         {
-            var next = BattleManager.Builds.FindAll(item => item is TreeBuild && item.CollisionDis(this) < 1.2f).Count;
-            show = next;
-            if (next > Cfg.treesAllowed)
+            var trees = BattleManager.Builds.FindAll(item => item is TreeBuild && item.CollisionDis(this) < 1.2f).Count;
+            show = trees;
+            if (trees > Cfg.treesAllowed)
             {
                 return false;
             }

@@ -59,12 +59,12 @@ public partial class CameraManager : Singleton<CameraManager>
         }
         if (followObject && followObject.activeSelf)
         {
-            var trans = followObject.transform.position.x;
-            if(Mathf.Abs(trans - transform.position.x) > 0.3f)
-            transform.position = new Vector3(Mathf.Clamp(Mathf.Lerp(transform.position.x, trans, Time.deltaTime * (2 + 0.1f * Mathf.Abs(trans - transform.position.x))), 0, BattleManager.Cfg.mapSize), 4.5f, -10f);
+            var followX = followObject.transform.position.x;
+            if(Mathf.Abs(followX - transform.position.x) > 0.3f)
+            transform.position = new Vector3(Mathf.Clamp(Mathf.Lerp(transform.position.x, followX, Time.deltaTime * (2 + 0.1f * Mathf.Abs(followX - transform.position.x))), 0, BattleManager.Cfg.mapSize), 4.5f, -10f);
             else
-                transform.position = new Vector3(Mathf.Clamp(trans, 0, BattleManager.Cfg.mapSize), 4.5f, -10f);
-            skyTrans.localPosition = new Vector3(1.5f * (trans / (BattleManager.MapSize + 0f) - 0.5f), skyTrans.localPosition.y, skyTrans.localPosition.z);
+                transform.position = new Vector3(Mathf.Clamp(followX, 0, BattleManager.Cfg.mapSize), 4.5f, -10f);
+            skyTrans.localPosition = new Vector3(1.5f * (followX / (BattleManager.MapSize + 0f) - 0.5f), skyTrans.localPosition.y, skyTrans.localPosition.z);
         }
         CalculateVision();
     }
